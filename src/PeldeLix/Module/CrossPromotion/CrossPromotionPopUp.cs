@@ -1,0 +1,42 @@
+using PeldeLix.Module.AnalyticsModule;
+using PeldeLix.Tools.Extensions;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PeldeLix.Module.CrossPromotion
+{
+    public class CrossPromotionPopUp : CrossPromotionBehaviour
+    {
+        [SerializeField]
+        private GameObject Panel;
+        [SerializeField]
+        private GameObject CrossButton;
+
+        protected override void BeforeLoading()
+        {
+            // Hides the whole pop-up, the close button included, until a sprite is ready.
+            Panel.SetActive(false);
+            CrossButton.SetActive(false);
+        }
+
+        protected override void DisplayAds(CrossPromotionModel promotion)
+        {
+            promotion.Media.GetSprite()
+                .ThenInMainThread(sprite =>
+                {
+                    ((Behaviour)Image).enabled = true;
+                    ((Behaviour)Button).enabled = true;
+                    Panel.SetActive(true);
+                    CrossButton.SetActive(true);
+                    Image.sprite = sprite;
+                    // The pop-up, like the banner, never clears IsLoading after a successful
+                    // display.
+                    Button.onClick.AddListener(this.OnClickAds);
+                    this.ResizeElement(this.GetComponent<RectTransform>());
+                })
+                .CatchInMainThread(err => {
+                    Debug.LogError(err);
+                });
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using PeldeLix.Module.AdsCenter;
+using PeldeLix.Module.Notification;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Greys out and disables the parent button while no rewarded video is ready.
+/// </summary>
+public class RewardedChecker : MonoBehaviour
+{
+    private AdsManager manager;
+    private Button b;
+    private Image img;
+
+    public void OnEnable()
+    {
+        manager = GameManager.Instance.adsManager;
+
+        b = transform.parent.GetComponent<Button>();
+        img = GetComponent<Image>();
+
+        setButtonAccordingly(AdsCenter.Instance.IsRewardedReady);
+        // Subscribed on each enable with no matching unsubscribe shown, so repeated enables add
+        // more handlers.
+        NotificationCenter.Default.Subscribe<bool>(AdsCenter.rewardedVideoFetchedNotification, b =>
+        {
+            Debug.Log("Rewarded fetched");
+            setButtonAccordingly(true);
+        });
+        NotificationCenter.Default.Subscribe<bool>(AdsCenter.rewardedVideoStartedNotification, b =>
+        {
+            Debug.Log("Rewarded played");
+            setButtonAccordingly(false);
+        });
+    }
+
+    private void setButtonAccordingly(bool active)
+    {
+        var color = img.color;
+        color.a = active ? 1 : .5f;
+        img.color = color;
+        b.interactable = active;
+    }
+}
