@@ -2,6 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using PeldeLix.Module.Cache;
 
+public enum AchievementType { Once, Best, Total }
+public enum AchievementCategory { None, Kills, Time, BoostTime, FoodEaten, NbOfBoost }
+public enum OneTimeAchievementKey { FirstGame, FirstPlace }
+
 /// <summary>
 /// A goal that unlocks one shop car: either a one-time flag or a threshold on best or total session
 /// stats.

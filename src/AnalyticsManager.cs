@@ -5,6 +5,8 @@ using System.Text;
 using PeldeLix.Module.AnalyticsModule;
 using UnityEngine;
 
+public enum Page { Menu, Shop, ShopPage, Tutorial }
+
 public class AnalyticsManager : MonoBehaviour
 {
     /// <summary>

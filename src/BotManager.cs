@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum BotLevel { Passive, Easy, Medium, Hard }
+
 /// <summary>
 /// Base for bot steering. Subclasses return a direction from calculate(); Vector3.zero means "no
 /// target" throughout.

@@ -8,7 +8,8 @@ public enum GameStatus {
     Splash,
     Menu,
     Shop,
-    Playing
+    Playing,
+    End
 }
 
 public class GameManager : MonoBehaviour {

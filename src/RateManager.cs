@@ -20,7 +20,7 @@ public class RateManager : MonoBehaviour
         
         // A stored 0 disables the popup permanently across sessions.
         shouldShow = DataCache.GetInt(shouldShowKey, 1, false) != 0;
-        if(shouldShow) RatingPopUp.Init();
+        if(shouldShow) RatingPopUp.Init(0);
     }
 
     public void ShowRatePopup(int score)

@@ -5,6 +5,8 @@ using UnityEngine.UI;
 using PeldeLix.Tools.Extensions;
 using PeldeLix.Module.Cache;
 
+public enum UnlockType { Default, URL, Rewarded, Achievement, Mobile, Premium, PremiumPack }
+
 public class ShopCar : MonoBehaviour {
 
 	public static string unlockKey = "NDIO_UnlockedCar_";
@@ -272,6 +274,7 @@ public class ShopCar : MonoBehaviour {
 
 	public void changePrice(string price)
 	{
+		GetButton("PremiumPack").getChildWithName("Text").GetComponent<Text>().text = price;
 	}
 
 }

@@ -3,6 +3,7 @@ using UnityEngine;
 using TMPro;
 using Com.LuisPedroFonseca.ProCamera2D;
 using PeldeLix.Module.Cache;
+using PeldeLix.Module.AdsCenter;
 using UnityEngine.UI;
 using System;
 
@@ -232,5 +233,7 @@ public class UIManager : MonoBehaviour {
     }
 
     public void showAds(bool b) {
+        if (b) AdsCenter.Instance.DisplayBanner();
+        else AdsCenter.Instance.HideBanner();
     }
 }

@@ -59,7 +59,7 @@ namespace PeldeLix.API
 
         public static void Ping()
         {
-            PeldeLix.Tools.NET.WebRequest.PostRequest ("https://api.game-backend.example", new Libs.JSON.JSONObject ())
+            PeldeLix.Tools.NET.WebRequest.PostRequest (SDKSettings.PROD_SERVER_URL, new Libs.JSON.JSONObject ())
                 .Then (res => Debug.Log ("Success : " + (string)res))
                 .Catch (exception => Debug.Log ("Error : " + exception.ToString ()))
             ;

@@ -33,6 +33,7 @@ namespace PeldeLix.API
             Encryption.Init (EncryptionKey);
             PROD_SERVER_URL = "https://";
             PROD_SERVER_URL += "api.game-backend.example";
+            if (!string.IsNullOrEmpty (IpLocal)) PROD_SERVER_URL = "http://" + IpLocal;
         }
         #endregion
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PeldeLix.Module.Hub;
 using PeldeLix.API;
 using PeldeLix.Module.Language;
 

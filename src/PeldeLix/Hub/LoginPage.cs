@@ -1,5 +1,4 @@
 using PeldeLix.API;
-using PeldeLix.Module.NetworkAuthentication;
 using UnityEngine;
 
 namespace PeldeLix.Hub

@@ -4,9 +4,7 @@ using PeldeLix.Module.Invoke;
 using UnityEngine.UI;
 using PeldeLix.API;
 using PeldeLix.Tools.Extensions;
-using PeldeLix.Module.Popup;
 using PeldeLix.API.NET;
-using static PeldeLix.API.PopupThreatment;
 using PeldeLix.Module.Rank;
 using PeldeLix.Libs.JSON;
 

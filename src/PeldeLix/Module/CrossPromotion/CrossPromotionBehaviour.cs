@@ -2,7 +2,6 @@ using PeldeLix.Module.AnalyticsModule;
 using PeldeLix.Tools.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using LogType = PeldeLix.Defines.LogType;
 
 namespace PeldeLix.Module.CrossPromotion
 {

@@ -2,7 +2,6 @@ using PeldeLix.API;
 using PeldeLix.Libs.JSON;
 using RSG;
 using UnityEngine;
-using PeldeLix.Tools.MadMemory;
 using PeldeLix.API.NET;
 using UnityEngine.Networking;
 using System;

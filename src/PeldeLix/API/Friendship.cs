@@ -1,0 +1,9 @@
+namespace PeldeLix.API
+{
+    /// <summary>
+    /// Created by SDK.Init; the game calls none of its members.
+    /// </summary>
+    public class Friendship
+    {
+    }
+}

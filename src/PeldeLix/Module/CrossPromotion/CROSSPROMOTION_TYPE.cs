@@ -1,0 +1,9 @@
+namespace PeldeLix.Module.CrossPromotion
+{
+    public enum CROSSPROMOTION_TYPE
+    {
+        BANNER,
+        POPUP,
+        HUB_FEATURE
+    }
+}
