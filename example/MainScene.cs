@@ -111,7 +111,7 @@ public static class MainScene
         room.crownArrow = Make("Arrow", room.crown, 0f, 1f);
         Draw(room.crownArrow, 0.5f, 0.5f);
 
-        // Canvases render through the main camera, so they sit in front of it, one unit a pixel at zoom 5.
+        // Canvases render through the main camera, so they sit in front of it (a canvas unit is a screen pixel at zoom 5).
         var splashCanvas = MakeCanvas(cam, "SplashCanvas");
         splash.gameManager = gm;
         splash.percentageText = Label(splashCanvas, "Percentage", "0%");
@@ -122,6 +122,7 @@ public static class MainScene
 
         var menu = MakeCanvas(cam, "MenuCanvas");
         ui.nameInput = UI("NameInput", menu).AddComponent<InputField>();
+        ui.nameInput.onEndEdit.AddListener(name => save.SetPlayerName());
         ui.bestKills = Label(menu, "BestKills");
         ui.bestScore = Label(menu, "BestScore");
         ui.bestTime = Label(menu, "BestTime");
@@ -129,7 +130,7 @@ public static class MainScene
         ui.lastScore = Label(menu, "LastScore");
         ui.lastTime = Label(menu, "LastTime");
         ui.selectedCar = UI("SelectedCar", menu).AddComponent<Image>();
-        ui.playButton = Tap(menu, "Play", save.SetPlayerName, gm.Play);
+        ui.playButton = Tap(menu, "Play", gm.Play);
         var shopButton = Tap(menu, "Shop", gm.GoToShop);
         ui.shopNewMarker = UI("NewMarker", shopButton.gameObject);
         var social = Tap(menu, "Instagram", () => analytics.ClickSocial("Instagram"));
@@ -341,9 +342,9 @@ public static class MainScene
         car.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
         car.AddComponent<FoodEater>();
         car.AddComponent<InvincibilityHandler>();
-        var trailPos = Make("TrailPos", car, 0f, -1.5f);
+        var trailPos = Make("TrailPos", car, 0f, -2.5f);
         trailPos.layer = LayerMask.NameToLayer("Trail");
-        trailPos.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1f);
+        trailPos.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 3f);
         trailPos.AddComponent<TrailCollider>();
         Make("Trail", trailPos).AddComponent<ParticleSystem>();
         Make("Front", car, 0f, 1f);

@@ -94,7 +94,11 @@ public static class Commands
     {
         var field = ActiveCanvases().Select(c => Field(c.transform)).FirstOrDefault(f => f != null);
         if (field == null) output.WriteLine("no text field on screen");
-        else field.text = text;
+        else
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        }
     }
 
     static InputField Field(Transform t)

@@ -531,6 +531,7 @@ public class Player
         if (!isBot)
         {
             GameManager.Instance.gameStatus = GameStatus.End;
+            SaveManager.Instance.SaveLastStats(stats);
 
             // First game ever opens the shop on the unlocked car instead of the continue or home
             // flow.
@@ -555,7 +556,6 @@ public class Player
             ProCamera2D.Instance.MoveCameraInstantlyToPosition(camPos);
             ProCamera2DShake.Instance.StopConstantShaking(0.3f);
 
-            SaveManager.Instance.SaveLastStats(stats);
             GameManager.Instance.uiManager.UpdateStats();
             GameManager.Instance.shopManager.updateAllAchievements();
         }

@@ -120,7 +120,7 @@ public class UIManager : MonoBehaviour {
 
     public void UpdatePlayerName() {
         // The default name is shown as an empty field rather than as typed text.
-        nameInput.text = (SaveManager.Instance.playerName == SaveManager.Instance.defaultPlayerName) ? "" : SaveManager.Instance.playerName;
+        nameInput.text = (SaveManager.Instance.GetPlayerName() == SaveManager.Instance.defaultPlayerName) ? "" : SaveManager.Instance.playerName;
     }
 
     public void UpdateStats() {

@@ -102,9 +102,12 @@ public class SdkAdsTests
     public void ABTestGroupsAreDrawnOnceAndKeptForcedByTheConfigOrRejected()
     {
         Sdk.Clear(typeof(ABTesting), "_instance");
-        string printed = null;
         JSONObject first = null;
-        printed = Sdk.Out(() => first = Sdk.Settle(ABTesting.GetGroupWithParameters("difficulty", 2)));
+        var printed = Sdk.Out(() =>
+        {
+            first = Sdk.Settle(ABTesting.GetGroupWithParameters("difficulty", 2));
+            Host.Run(0.2f);
+        });
         int group = first["bots"].AsInt == 8 ? 0 : 1;
         Assert.Contains("ABTEST_difficulty {GROUP=" + group, printed);
         for (int i = 0; i < 4; i++)

@@ -57,28 +57,36 @@ public class SdkBackendTests
     }
 
     [Fact]
+    public void RequestsSentWhileTheFirstSignInIsPendingWaitForIt()
+    {
+        var first = Request.Post("/user/get/me");
+        var second = Request.Post("/user/get/me");
+        Assert.Equal(Sdk.Settle(first).Data["user"]["id"].AsString, Sdk.Settle(second).Data["user"]["id"].AsString);
+    }
+
+    [Fact]
     public void PingReachesTheServer()
     {
-        Sdk.Out(() =>
+        Assert.Contains("Success : {", Sdk.Out(() =>
         {
             SDK.Ping();
-            Sdk.Until(() => Sdk.Printed.Contains("Success : "));
-        });
+            Sdk.Until(() => Sdk.Printed.Contains("Success : ") || Sdk.Printed.Contains("Error : "));
+        }));
     }
 
     [Fact]
     public void RandomUsernamesLeaveOutTheDefaultOrGivenExclusions()
     {
         Sdk.Settle(SDK.Instance.Init());
-        var names = Sdk.Settle(IOName.GetRandomUsernames(limit: 100));
-        Assert.Equal(42, names.Count);
-        Assert.DoesNotContain("Bot", names);
-        Assert.Contains("BotRacer", names);
-        Assert.Equal(new[] { "Ace", "Blaze", "Comet" }, Sdk.Settle(IOName.GetRandomUsernames(limit: 3)));
-        names = Sdk.Settle(IOName.GetRandomUsernames("Ace", "Bot", 100));
+        var names = Sdk.Settle(IOName.GetRandomUsernames("Ace", "Bot", 100));
         Assert.Equal(39, names.Count);
         Assert.DoesNotContain("Ace", names);
         Assert.DoesNotContain("BotZero", names);
+        Assert.Equal(new[] { "Ace", "Blaze", "Comet" }, Sdk.Settle(IOName.GetRandomUsernames(limit: 3)));
+        names = Sdk.Settle(IOName.GetRandomUsernames(limit: 100));
+        Assert.Contains("BotRacer", names);
+        Assert.DoesNotContain("Bot", names);
+        Assert.Equal(42, names.Count);
     }
 
     [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using PeldeLix.Module.Invoke;
 using PeldeLix.Module.Notification;
@@ -8,7 +10,6 @@ using PeldeLix.Module.PatternSpawner;
 using PeldeLix.Module.Pooling;
 using PeldeLix.Template;
 using PeldeLix.Tools.AssetBundles;
-using PeldeLix.Tools.NET;
 using PeldeLix.Tools.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -230,8 +231,10 @@ public class SdkEngineTests
         var operation = new AssetBundleLoadManifestOperation("sdk", "AssetBundleManifest", typeof(AssetBundleManifest));
         Assert.True(operation.Update());
         Assert.True(operation.MoveNext());
-        var bundle = Sdk.Settle(WebRequest.DownloadAssetBundle(Sdk.Url("/bundles/car_red")));
-        AssetBundleManager.LoadedAssetBundles["sdk"] = new LoadedAssetBundle(bundle);
+        var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            archive.CreateEntry("AssetBundleManifest");
+        AssetBundleManager.LoadedAssetBundles["sdk"] = new LoadedAssetBundle(AssetBundle.LoadFromMemory(zip.ToArray()));
         Sdk.Until(() => !operation.Update());
         Assert.False(operation.MoveNext());
         Assert.NotNull(AssetBundleManager.AssetBundleManifestObject);

@@ -21,6 +21,7 @@ static class Sdk
     {
         Host.Step(0.01f);
         Host.Reset();
+        Host.PlayerPrefsFile = null;
         PlayerPrefs.DeleteAll();
         Restart();
         if (port == 0)

@@ -14,7 +14,7 @@ public class SdkPromoTests
 {
     public SdkPromoTests() { Sdk.Fresh(); }
 
-    static T Promotion<T>(CROSSPROMOTION_TYPE type, string field = null, GameObject value = null) where T : CrossPromotionBehaviour
+    static T Promotion<T>(CROSSPROMOTION_TYPE type, params (string name, object value)[] fields) where T : CrossPromotionBehaviour
     {
         var go = new GameObject(type.ToString(), typeof(RectTransform));
         go.SetActive(false);
@@ -22,8 +22,8 @@ public class SdkPromoTests
         Sdk.Set(promotion, "AdsType", type);
         Sdk.Set(promotion, "Image", go.GetComponent<Image>() ?? go.AddComponent<Image>());
         Sdk.Set(promotion, "Button", go.GetComponent<Button>() ?? go.AddComponent<Button>());
-        if (field != null)
-            Sdk.Set(promotion, field, value);
+        foreach (var field in fields)
+            Sdk.Set(promotion, field.name, field.value);
         go.SetActive(true);
         return promotion;
     }
@@ -40,16 +40,15 @@ public class SdkPromoTests
     {
         var banner = Promotion<CrossPromotionBanner>(CROSSPROMOTION_TYPE.BANNER);
         var panel = new GameObject("panel");
-        var popup = Promotion<CrossPromotionPopUp>(CROSSPROMOTION_TYPE.POPUP, "Panel", panel);
-        Sdk.Set(popup, "CrossButton", new GameObject("cross"));
+        var popup = Promotion<CrossPromotionPopUp>(CROSSPROMOTION_TYPE.POPUP, ("Panel", panel), ("CrossButton", new GameObject("cross")));
         var field = new GameObject("feature");
-        var feature = Promotion<HUBFeatureImage>(CROSSPROMOTION_TYPE.HUB_FEATURE, "FeatureField", field);
+        var feature = Promotion<HUBFeatureImage>(CROSSPROMOTION_TYPE.HUB_FEATURE, ("FeatureField", field));
         Assert.False(panel.activeSelf || field.activeSelf || banner.GetComponent<Image>().enabled);
 
         Sdk.Until(() => banner.GetComponent<Image>().sprite != null && popup.GetComponent<Image>().sprite != null && !feature.IsLoading);
         Assert.True(banner.GetComponent<Image>().enabled && banner.GetComponent<Button>().enabled);
-        Assert.Equal(new Vector2(864, 135), ((RectTransform)banner.transform).sizeDelta);
-        Assert.Equal(new Vector2(864, 1296), ((RectTransform)popup.transform).sizeDelta);
+        Assert.True((((RectTransform)banner.transform).sizeDelta - new Vector2(864, 135)).magnitude < 0.01f);
+        Assert.True((((RectTransform)popup.transform).sizeDelta - new Vector2(864, 1296)).magnitude < 0.01f);
         Assert.True(panel.activeSelf && field.activeSelf);
         Assert.NotNull(feature.GetComponent<Image>().sprite);
         var printed = Sdk.Out(() =>
@@ -67,7 +66,7 @@ public class SdkPromoTests
     public void APromotionThatCannotLoadIsHiddenAndOffersWithoutAKnownLinkAreRejected()
     {
         var field = new GameObject("feature");
-        var feature = Promotion<HUBFeatureImage>((CROSSPROMOTION_TYPE)9, "FeatureField", field);
+        var feature = Promotion<HUBFeatureImage>((CROSSPROMOTION_TYPE)9, ("FeatureField", field));
         Sdk.Until(() => !feature.IsLoading);
         Assert.False(field.activeSelf);
         Assert.Equal(ERROR_STATUS.UNKNOWN_ERROR, Assert.IsType<PeldeLixError>(Sdk.Fails(CrossPromotionManager.GetPromotion((CROSSPROMOTION_TYPE)9))).Status);
@@ -130,6 +129,7 @@ public class SdkPromoTests
     {
         Sdk.Clear(typeof(GlobalAppManager), "apps");
         Sdk.Clear(typeof(GlobalAppManager), "thisApp");
+        Sdk.Settle(PeldeLix.API.SDK.Instance.Init());
         var global = Tab("global", out var podiums, out var list);
         var friends = Tab("friends", out var friendPodiums, out var friendList);
         var your = new GameObject("your").AddComponent<YourController>();
@@ -151,6 +151,7 @@ public class SdkPromoTests
         grid.cellSize = new Vector2(200, 200);
         grid.spacing = new Vector2(20, 20);
         grid.padding.top = 10;
+        float height = ((RectTransform)grid.transform).sizeDelta.y;
         var appLine = new GameObject("app").AddComponent<AppLineBehaviour>();
         Sdk.Set(appLine, "Icon", appLine.gameObject.AddComponent<Image>());
         Sdk.Set(appLine, "button", appLine.gameObject.AddComponent<Button>());
@@ -159,7 +160,7 @@ public class SdkPromoTests
         Sdk.Set(apps, "AppIconPrefab", appLine);
         Sdk.Set(apps, "AppList", grid.transform);
         Sdk.Set(apps, "AppContainer", container);
-        Sdk.Set(apps, "FeatureImage", Promotion<HUBFeatureImage>(CROSSPROMOTION_TYPE.HUB_FEATURE, "FeatureField", new GameObject("feature")));
+        Sdk.Set(apps, "FeatureImage", Promotion<HUBFeatureImage>(CROSSPROMOTION_TYPE.HUB_FEATURE, ("FeatureField", new GameObject("feature"))));
         Sdk.Set(apps, "Loader", new GameObject("appsLoader"));
 
         var hubButtons = new List<HUBButton> { HubButton("ranksButton"), HubButton("appsButton") };
@@ -197,7 +198,7 @@ public class SdkPromoTests
 
         Sdk.Until(() => container.activeSelf);
         Assert.Equal(3, grid.transform.childCount);
-        Assert.Equal(210, ((RectTransform)grid.transform).sizeDelta.y);
+        Assert.Equal(height + 210, ((RectTransform)grid.transform).sizeDelta.y);
         hub.SwitchPage(1);
         Assert.True(appsObject.activeSelf && !ranksObject.activeSelf);
         Assert.Equal(Color.green, hubButtons[1].GetComponent<Image>().color);

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI Extensions' HorizontalScrollSnap: pages over its content's children (headless: nothing scrolls on screen).
+// Stand-in for Unity UI Extensions' HorizontalScrollSnap: pages over its content's children (headless: the content slides to the current page, nothing draws).
 using UnityEngine;
 
 namespace UnityEngine.UI.Extensions
@@ -15,6 +15,9 @@ namespace UnityEngine.UI.Extensions
         public void GoToScreen(int screenIndex)
         {
             CurrentPage = Mathf.Clamp(screenIndex, 0, Mathf.Max(0, Pages.childCount - 1));
+            // The content slides so that the current page sits where the scroll view is.
+            if (content != null && content.childCount > 0)
+                content.localPosition = new Vector3(-content.GetChild(CurrentPage).localPosition.x, content.localPosition.y, content.localPosition.z);
         }
 
         public void NextScreen()

@@ -81,9 +81,15 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
         [SerializeField] string m_Text = "";
+        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        // The host ends an edit (the example's "type" command): the scene's listeners get the text.
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
     }
 
     public class GridLayoutGroup : MonoBehaviour
