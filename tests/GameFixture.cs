@@ -73,14 +73,17 @@ static class Game
     /// <summary>Runs the example's commands; answers what they and the game printed.</summary>
     public static string Do(params string[] lines)
     {
+        return Out(() => { foreach (var line in lines) Commands.Execute(line, Console.Out); });
+    }
+
+    /// <summary>What the game and its stand-ins print while the action runs.</summary>
+    public static string Out(Action action)
+    {
         var said = new StringWriter();
         var (stdout, stderr) = (Console.Out, Console.Error);
         Console.SetOut(said);
         Console.SetError(said);
-        try
-        {
-            foreach (var line in lines) Commands.Execute(line, said);
-        }
+        try { action(); }
         finally
         {
             Console.SetOut(stdout);
@@ -110,13 +113,13 @@ static class Game
 
     public static T Text<T>(string name) where T : Component { return MainScene.Find(name).GetComponent<T>(); }
 
-    /// <summary>Puts the victim side-on across the owner's trail (its body only, clear of its bumper), one frame.</summary>
-    public static void DriveIntoTrail(Player victim, Player owner)
+    /// <summary>Puts the victim side-on across the owner's trail (its body only, clear of its bumper) for one physics step.</summary>
+    public static string DriveIntoTrail(Player victim, Player owner)
     {
         var trail = owner.obj.transform.Find("TrailPos");
         victim.transform.rotation = owner.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
         victim.transform.position = trail.position;
-        Host.Step(Frame);
+        return Do("run 0.02");
     }
 
     /// <summary>Steers with the stick to the nearest food ahead until the car eats; answers the food.</summary>
@@ -140,6 +143,9 @@ static class Game
 
     /// <summary>The food on the map, zone by zone.</summary>
     public static List<Food> Foods() { return GM.foodSpawner.active.Cast<List<Food>>().SelectMany(l => l).ToList(); }
+
+    /// <summary>Degrees between two directions of the map.</summary>
+    public static float Angle(Vector3 a, Vector3 b) { return Tools.getDistanceInDegrees(Tools.vector3ToAngle(a), Tools.vector3ToAngle(b)); }
 
     public static string F(float v) { return v.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture); }
 

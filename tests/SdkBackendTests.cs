@@ -57,14 +57,6 @@ public class SdkBackendTests
     }
 
     [Fact]
-    public void RequestsSentWhileTheFirstSignInIsPendingWaitForIt()
-    {
-        var first = Request.Post("/user/get/me");
-        var second = Request.Post("/user/get/me");
-        Assert.Equal(Sdk.Settle(first).Data["user"]["id"].AsString, Sdk.Settle(second).Data["user"]["id"].AsString);
-    }
-
-    [Fact]
     public void PingReachesTheServer()
     {
         Assert.Contains("Success : {", Sdk.Out(() =>

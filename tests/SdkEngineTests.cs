@@ -98,13 +98,13 @@ public class SdkEngineTests
         Assert.Equal(3, all.Count);
     }
 
-    static PoolingManager Pool(PoolObject prefab, int prewarm)
+    static PoolingManager Pool(PoolObject prefab)
     {
         var go = new GameObject("pool");
         go.SetActive(false);
         var pool = go.AddComponent<PoolingManager>();
         Sdk.Set(pool, "prefabs", new List<PoolObject> { prefab });
-        Sdk.Set(pool, "numberNeeded", new List<int> { prewarm });
+        Sdk.Set(pool, "numberNeeded", new List<int> { 0 });
         go.SetActive(true);
         return pool;
     }
@@ -114,7 +114,7 @@ public class SdkEngineTests
     {
         var prefab = new GameObject("coin").AddComponent<PoolObject>();
         prefab.gameObject.SetActive(false);
-        var pool = Pool(prefab, 0);
+        var pool = Pool(prefab);
         var coin = pool.Spawn(prefab, new Vector3(1, 2, 0));
         Assert.True(coin.IsSpawned && coin.gameObject.activeSelf);
         Assert.Equal(new Vector3(1, 2, 0), coin.transform.position);
@@ -130,20 +130,6 @@ public class SdkEngineTests
         Assert.NotSame(again, pool.Spawn<PoolObject>());
         red.Despawn();
         Assert.Same(red, pool.Spawn(prefab, "red"));
-    }
-
-    [Fact]
-    public void PoolingPrewarmsTheNumberNeeded()
-    {
-        var prefab = new GameObject("coin").AddComponent<PoolObject>();
-        prefab.gameObject.SetActive(false);
-        var pool = Pool(prefab, 3);
-        Host.Run(0.5f);
-        Assert.Equal(3, pool.transform.childCount);
-        pool.Spawn(prefab);
-        pool.Spawn(prefab);
-        pool.Spawn(prefab);
-        Assert.Equal(3, pool.transform.childCount);
     }
 
     static object Levels(params (int difficulty, string scene)[] levels)

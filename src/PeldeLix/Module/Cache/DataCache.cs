@@ -35,7 +35,8 @@ namespace PeldeLix.Module.Cache
 			
 			_keysToRemove = new JSONArray();
 
-			JSONArray keysToRemove = GetJSONArray(_keyForKeys);
+			// The key list is stored as a bare array, not in the wrapped form GetJSONArray reads.
+			JSONArray keysToRemove = HasDataKey(_keyForKeys) ? JSONNode.Parse(GetData(_keyForKeys)).AsArray : null;
 
 			//We make sure there is a keyToRemove propre list
 			if (keysToRemove == null)
