@@ -25,6 +25,12 @@ public static class MainScene
         // SceneLoader opens the hub beside the game and reads its first root.
         Host.RegisterScene("PeldeLixHUB", () => new GameObject("PeldeLixHUB", typeof(RectTransform), typeof(Canvas)));
 
+        // The project's layer collision matrix: trails pass over trails and food, zone sensors over food.
+        int trail = LayerMask.NameToLayer("Trail"), foodLayer = LayerMask.NameToLayer("Food");
+        Physics2D.IgnoreLayerCollision(trail, trail);
+        Physics2D.IgnoreLayerCollision(trail, foodLayer);
+        Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Zone"), foodLayer);
+
         var cam = Make("Main Camera", null, 0f, 0f, -10f);
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
@@ -52,6 +58,7 @@ public static class MainScene
         var car1 = Car(prefabs, "Car1", false);
         var car2 = Car(prefabs, "Car2", true);
         var zone = Make("Zone", prefabs);
+        zone.layer = LayerMask.NameToLayer("Zone");
         zone.AddComponent<BoxCollider2D>().isTrigger = true;
 
         gm.uiManager = ui;
@@ -369,6 +376,7 @@ public static class MainScene
             Draw(Make("Windows", Make("WindowsPos", car)), 0.8f, 0.6f);
         }
         var detector = Make("ZoneDetector", car);
+        detector.layer = LayerMask.NameToLayer("Zone");
         var sensor = detector.AddComponent<CircleCollider2D>();
         sensor.isTrigger = true;
         sensor.radius = 0.1f;

@@ -165,7 +165,8 @@ public class Player
             // to the same value it returns exactly that value.
             increaseScore(UnityEngine.Random.Range(minRandom, maxRandom));
         }
-        else increaseScore(isBot ? 0 : stats.score);
+        // The carried score is restored without counting it again as food eaten.
+        else { if (!isBot) score = stats.score; increaseScore(0); }
 
         // Name doubles as lookup key: TrailCollider finds players by obj.name, so it must be
         // unique among live players.

@@ -85,7 +85,7 @@ public class GameEndTests
         Assert.True(stats.continued);
         Assert.Equal(score, Game.Me.score);
         // Carried over, the score is not food eaten again.
-        //TMP Assert.Equal((total, eaten), (stats.totalScore, stats.foodEaten));
+        Assert.Equal((total, eaten), (stats.totalScore, stats.foodEaten));
         Game.Do("run 3.2");
         Assert.True(stats.timePlayed > 6f);
 

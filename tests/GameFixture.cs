@@ -8,6 +8,7 @@ using CnControls;
 using PeldeLix.API;
 using PeldeLix.Module.AdsCenter;
 using PeldeLix.Module.Cache;
+using PeldeLix.Module.IAPModule;
 using UnityEngine;
 using Xunit;
 
@@ -32,11 +33,11 @@ static class Game
     }
 
     /// <summary>Quits and starts again on the same saved data (re-read from its file when there is one).</summary>
-    public static void Restart(int seed = 3)
+    public static void Restart()
     {
         Stop();
         if (Host.PlayerPrefsFile != null) Host.PlayerPrefsFile = Host.PlayerPrefsFile;
-        Start(seed);
+        Start(3);
     }
 
     static void Stop()
@@ -48,19 +49,25 @@ static class Game
         CnInputManager.SetAxis("Vertical", 0f);
     }
 
-    // What a new process holds: the cache re-read from PlayerPrefs, no achievements read yet, no ads centre,
-    // and a backend address where nothing answers (the bot names test points it at the backend stand-in).
+    // What a new process holds: the cache re-read from PlayerPrefs, no achievements read yet, no ads centre, store
+    // or SDK, and a backend address where nothing answers (the bot names test points it at the backend stand-in).
     static void Start(int seed)
     {
-        typeof(DataCache).GetField("_keysToRemove", Statics).SetValue(null, null);
+        Clear(typeof(DataCache), "_keysToRemove");
         DataCache.IsInitiliazed = false;
         DataCache.Initialize();
         ((Dictionary<OneTimeAchievementKey, bool>)typeof(Achievement).GetField("achievementsDone", Statics).GetValue(null)).Clear();
-        typeof(AdsCenter).GetField("<Instance>k__BackingField", Statics).SetValue(null, null);
-        typeof(SDK).GetField("instance", Statics).SetValue(null, null);
+        Clear(typeof(AdsCenter), "<Instance>k__BackingField");
+        Clear(typeof(IAPManager), "instance", "m_StoreController", "m_StoreExtensionProvider");
+        Clear(typeof(SDK), "instance");
         Backend("127.0.0.1:9");
         UnityEngine.Random.InitState(seed);
         MainScene.Build();
+    }
+
+    static void Clear(Type type, params string[] fields)
+    {
+        foreach (var field in fields) type.GetField(field, Statics).SetValue(null, null);
     }
 
     public static void Backend(string address)
@@ -102,11 +109,10 @@ static class Game
     }
 
     /// <summary>Play from the menu, past the new car's invincibility.</summary>
-    public static string Play()
+    public static void Play()
     {
-        var said = Do("tap Play", "run 3.2");
+        Do("tap Play", "run 3.2");
         Assert.NotNull(Me);
-        return said;
     }
 
     public static float Alpha(Player p) { return p.obj.GetComponent<SpriteRenderer>().color.a; }

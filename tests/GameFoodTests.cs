@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -28,8 +27,9 @@ public class GameFoodTests
         int count = Game.Foods().Count;
         FoodOnlyAroundTheCar();
 
+        int before = me.score;
         var food = Game.DriveToFood();
-        Assert.Equal(food.points, me.score);
+        Assert.Equal(before + food.points, me.score);
         Assert.Equal(me.score, me.stats.score);
         Assert.True(me.stats.foodEaten >= 1);
         Assert.True(me.bumper.transform.localScale.y > bumper);

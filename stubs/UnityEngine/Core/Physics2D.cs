@@ -106,6 +106,14 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
 
         static readonly Dictionary<(Collider2D, Collider2D), bool> touching = new Dictionary<(Collider2D, Collider2D), bool>();
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        // The project's layer collision matrix: colliders of two ignored layers never touch.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
+            if (ignore) ignoredLayers.Add(key); else ignoredLayers.Remove(key);
+        }
 
         static List<(Collider2D collider, Collider2D.Shape shape)> Colliders()
         {
@@ -136,6 +144,8 @@ namespace UnityEngine
                     if (j == i || bodies[j] == (object)bodies[i] || bodies[j] != null && j < i) continue;
                     if (!Overlap(all[i].shape, all[j].shape)) continue;
                     var a = all[i].collider; var b = all[j].collider;
+                    int la = a.gameObject.layer, lb = b.gameObject.layer;
+                    if (ignoredLayers.Contains(la < lb ? (la, lb) : (lb, la))) continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     now[key] = a.isTrigger || b.isTrigger;
                 }
@@ -155,6 +165,12 @@ namespace UnityEngine
             {
                 if (seen.Contains(p.Key)) continue;
                 var (a, b) = p.Key;
+                // A pair that an earlier message of this step turned off or moved apart gets no message.
+                if (!a.enabledApplied || !b.enabledApplied || !Overlap(a.WorldShape(), b.WorldShape()))
+                {
+                    touching.Remove(p.Key);
+                    continue;
+                }
                 if (p.Value)
                 {
                     Tell(a, "OnTriggerEnter2D", b);
