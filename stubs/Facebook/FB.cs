@@ -13,15 +13,12 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public interface IResult
     {
         string Error { get; }
-        string RawResult { get; }
     }
 
     public interface IGraphResult : IResult
@@ -62,7 +59,6 @@ namespace Facebook.Unity
 
             public Texture2D Texture { get; private set; }
             public string Error { get { return null; } }
-            public string RawResult { get { return ""; } }
         }
     }
 }

@@ -90,8 +90,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
 
         public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Call { target = this, method = methodName, time = Time.time + time }); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         static float fixedStep = 0.02f;
 
@@ -40,8 +38,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
-            Time.unscaledTime += deltaTime;
             float dt = deltaTime * Time.timeScale;
             Time.time += dt;
             RunQueue();
@@ -223,7 +219,7 @@ namespace UnityEngine
             coroutines.Clear();
             destroys.Clear();
             lock (queue) queue.Clear();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = 0f;
+            Time.time = Time.deltaTime = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;

@@ -85,10 +85,8 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-        public Transform transform { get { return gameObject.transform; } }
     }
 
     public struct RaycastHit2D
@@ -178,8 +176,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Tell(a, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a, rigidbody = b.attachedRigidbody });
-                    Tell(b, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b, rigidbody = a.attachedRigidbody });
+                    Tell(a, "OnCollisionEnter2D", new Collision2D { collider = b, rigidbody = b.attachedRigidbody });
+                    Tell(b, "OnCollisionEnter2D", new Collision2D { collider = a, rigidbody = a.attachedRigidbody });
                 }
             }
         }

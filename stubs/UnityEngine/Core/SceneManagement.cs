@@ -12,8 +12,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return sceneName; } }
 
-        public bool IsValid() { return sceneName != null; }
-
         public GameObject[] GetRootGameObjects()
         {
             var roots = new List<GameObject>();
