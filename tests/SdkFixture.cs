@@ -42,6 +42,13 @@ static class Sdk
         field.SetValue(null, null);
     }
 
+    public static T Child<T>(Component parent, string name) where T : Component
+    {
+        var child = new GameObject(name).AddComponent<T>();
+        child.transform.SetParent(parent.transform);
+        return child;
+    }
+
     public static void Set(object target, string name, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)

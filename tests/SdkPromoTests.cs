@@ -28,13 +28,6 @@ public class SdkPromoTests
         return promotion;
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var child = new GameObject(name).AddComponent<T>();
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
     [Fact]
     public void CrossPromotionsShowTheirSpriteSizedToTheScreenAndOpenTheirLinkOnTap()
     {
@@ -99,7 +92,7 @@ public class SdkPromoTests
     static T Line<T>(string name) where T : RankLine
     {
         var line = new GameObject(name).AddComponent<T>();
-        Sdk.Set(line, "Fields", new RankLineFields { UserName = Child<Text>(line, "name"), Score = Child<Text>(line, "score"), Position = Child<Text>(line, "position") });
+        Sdk.Set(line, "Fields", new RankLineFields { UserName = Sdk.Child<Text>(line, "name"), Score = Sdk.Child<Text>(line, "score"), Position = Sdk.Child<Text>(line, "position") });
         var colors = new Colors();
         Sdk.Set(colors, "Gold", Gold);
         Sdk.Set(colors, "Grey", Grey);

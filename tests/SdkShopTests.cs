@@ -71,13 +71,6 @@ public class SdkShopTests
         Assert.Same(bundles[0], Sdk.Settle(asset.AssetBundle));
     }
 
-    static T Child<T>(Component parent, string name) where T : Component
-    {
-        var child = new GameObject(name).AddComponent<T>();
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
     [Fact]
     public void ShopBuilderLinesShowTheirProductAndBuyItOnClick()
     {
@@ -85,9 +78,9 @@ public class SdkShopTests
         var manager = ShopManager<Product>.Instance;
         Sdk.Until(() => manager.isReady);
         var prefab = new GameObject("line").AddComponent<ShopLine>();
-        Sdk.Set(prefab, "nameText", Child<Text>(prefab, "name"));
-        Sdk.Set(prefab, "priceText", Child<Text>(prefab, "price"));
-        Sdk.Set(prefab, "icon", Child<Image>(prefab, "icon"));
+        Sdk.Set(prefab, "nameText", Sdk.Child<Text>(prefab, "name"));
+        Sdk.Set(prefab, "priceText", Sdk.Child<Text>(prefab, "price"));
+        Sdk.Set(prefab, "icon", Sdk.Child<Image>(prefab, "icon"));
         var cars = new GameObject("cars").transform;
         var boosts = new GameObject("boosts").transform;
         var builder = new GameObject("builder").AddComponent<ShopBuilder>();
