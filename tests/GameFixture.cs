@@ -119,13 +119,13 @@ static class Game
 
     public static T Text<T>(string name) where T : Component { return MainScene.Find(name).GetComponent<T>(); }
 
-    /// <summary>Puts the victim side-on across the owner's trail (its body only, clear of its bumper) for one physics step.</summary>
-    public static string DriveIntoTrail(Player victim, Player owner)
+    /// <summary>Puts the victim side-on across the owner's trail (its body only, clear of its bumper) for one frame of that many physics steps.</summary>
+    public static string DriveIntoTrail(Player victim, Player owner, int steps = 1)
     {
         var trail = owner.obj.transform.Find("TrailPos");
         victim.transform.rotation = owner.transform.rotation * Quaternion.Euler(0f, 0f, 90f);
         victim.transform.position = trail.position;
-        return Do("run 0.02");
+        return Out(() => Host.Step(steps * Time.fixedDeltaTime));
     }
 
     /// <summary>Steers with the stick to the nearest food ahead until the car eats; answers the food.</summary>

@@ -37,11 +37,17 @@ public class GameHitTests
         Game.Do("run 1.6");
         Assert.Equal(bots[1].name, popup.nameText.text);
 
-        // A bot into a bot's trail: nobody credits the player.
-        Game.DriveIntoTrail(bots[2], bots[3]);
+        // A bot into a bot's trail: nobody credits the player. Dead in the first of two physics steps, it is gone
+        // before the second: it eats none of its corpse food, which stays for the others.
+        var before = Game.Foods();
+        int score = bots[2].score;
+        Game.DriveIntoTrail(bots[2], bots[3], 2);
         Assert.Null(room.getPlayerFromName(bots[2].name));
         Assert.Equal(2, Game.Me.stats.killed);
         Assert.Equal(names.Count, room.players.Count);
+        Assert.Equal(Mathf.Clamp(score, 50, 200) / 10 + 1, Game.Foods().Except(before).Count(f => f.mover != null));
+        Game.Do("run 0.5");
+        Assert.Equal(score, bots[2].score);
     }
 
     [Fact]

@@ -98,13 +98,15 @@ public class SdkEngineTests
         Assert.Equal(3, all.Count);
     }
 
-    static PoolingManager Pool(PoolObject prefab)
+    class Coin : PoolObject { }
+
+    static PoolingManager Pool(params PoolObject[] prefabs)
     {
         var go = new GameObject("pool");
         go.SetActive(false);
         var pool = go.AddComponent<PoolingManager>();
-        Sdk.Set(pool, "prefabs", new List<PoolObject> { prefab });
-        Sdk.Set(pool, "numberNeeded", new List<int> { 0 });
+        Sdk.Set(pool, "prefabs", prefabs.ToList());
+        Sdk.Set(pool, "numberNeeded", prefabs.Select(p => 0).ToList());
         go.SetActive(true);
         return pool;
     }
@@ -114,7 +116,9 @@ public class SdkEngineTests
     {
         var prefab = new GameObject("coin").AddComponent<PoolObject>();
         prefab.gameObject.SetActive(false);
-        var pool = Pool(prefab);
+        var coinPrefab = new GameObject("gold").AddComponent<Coin>();
+        coinPrefab.gameObject.SetActive(false);
+        var pool = Pool(prefab, coinPrefab);
         var coin = pool.Spawn(prefab, new Vector3(1, 2, 0));
         Assert.True(coin.IsSpawned && coin.gameObject.activeSelf);
         Assert.Equal(new Vector3(1, 2, 0), coin.transform.position);
@@ -128,6 +132,7 @@ public class SdkEngineTests
         Assert.True(again.IsSpawned && again.gameObject.activeSelf);
         Assert.Equal(new Vector3(5, 0, 0), again.transform.position);
         Assert.NotSame(again, pool.Spawn<PoolObject>());
+        Assert.IsType<Coin>(pool.Spawn<Coin>());
         red.Despawn();
         Assert.Same(red, pool.Spawn(prefab, "red"));
     }
@@ -168,6 +173,13 @@ public class SdkEngineTests
         var hard = SceneManager.GetSceneByName("SdkPatternHard").GetRootGameObjects().Single();
         Assert.Equal(new Vector3(0, 10, 0), hard.transform.position);
         Assert.False(end);
+        // The same pattern again, at the next end marker: only the new copy moves.
+        end = new GameObject("end");
+        end.tag = "End";
+        end.transform.position = new Vector3(3, 20, 0);
+        Assert.True(Sdk.Settle(spawner.SpawnFirstLawPattern(2)));
+        Assert.Equal(new Vector3(0, 10, 0), hard.transform.position);
+        Assert.Equal(new Vector3(3, 20, 0), SceneManager.GetSceneAt(SceneManager.sceneCount - 1).GetRootGameObjects().Single().transform.position);
         Assert.Equal("No Pattern founded.", Sdk.Fails(spawner.SpawnFirstLawPattern(3)).Message);
     }
 

@@ -47,6 +47,7 @@ public class SdkShopTests
         Sdk.Settle(ShopAPI.ActivateProduct(blue));
         Assert.Equal("car_blue", Sdk.Settle(ShopAPI.GetMineCategoryActivated<Product>("cars")).Single().ProductId);
         Assert.True(Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["cars"][1].Activated);
+        Assert.Equal(2, Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["boosts"][0].Quantity);
         Sdk.Settle(ShopAPI.UseProduct(boost));
         Assert.Equal(1, Sdk.Settle(ShopAPI.GetMineCategory<Product>("boosts")).Single().Quantity);
 

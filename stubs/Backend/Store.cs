@@ -311,7 +311,7 @@ namespace Backend
             {
                 JsonObject owned = Owned(user, product);
                 json["ownership"] = null != owned;
-                json["quatity"] = null == owned ? 0 : (int)owned["quantity"];
+                json["quantity"] = null == owned ? 0 : (int)owned["quantity"];
                 json["activated"] = null != owned && (bool)owned["activated"];
             }
             return json;

@@ -50,6 +50,8 @@ namespace UnityEngine
                 Time.deltaTime = Time.fixedDeltaTime;
                 Physics2D.Step(Time.fixedDeltaTime);
                 Each("FixedUpdate");
+                // What a fixed step destroys is gone before the next one, as in Unity.
+                DestroyDue();
             }
             Time.time = now;
             Time.deltaTime = dt;
@@ -67,13 +69,18 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray())
                 if (!c.done && c.wait is WaitForEndOfFrame) c.Advance();
             coroutines.RemoveAll(c => c.done);
+            DestroyDue();
+            Input.EndFrame();
+        }
+
+        static void DestroyDue()
+        {
             foreach (var d in destroys.ToArray())
                 if (d.time <= Time.time)
                 {
                     destroys.Remove(d);
                     DestroyNow(d.obj);
                 }
-            Input.EndFrame();
         }
 
         public static void Run(float seconds, float frame = 1f / 30f)

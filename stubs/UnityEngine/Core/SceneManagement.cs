@@ -9,6 +9,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal string sceneName;
+        internal int handle;
 
         public string name { get { return sceneName; } }
 
@@ -16,7 +17,7 @@ namespace UnityEngine.SceneManagement
         {
             var roots = new List<GameObject>();
             foreach (var go in Host.Objects)
-                if (go.transformRef.parentRef == null && go.scene.sceneName == sceneName) roots.Add(go);
+                if (go.transformRef.parentRef == null && go.scene.sceneName == sceneName && go.scene.handle == handle) roots.Add(go);
             return roots.ToArray();
         }
     }
@@ -24,15 +25,20 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        static readonly List<string> loaded = new List<string>();
         static Scene current = new Scene { sceneName = "Main" };
+        // The open scenes in load order, the main scene first; each additive load is a scene of its own.
+        static readonly List<Scene> loaded = new List<Scene> { current };
+
+        public static int sceneCount { get { return loaded.Count; } }
+
+        public static Scene GetSceneAt(int index) { return loaded[index]; }
 
         // The scene new root objects belong to: the one being built, else the main scene.
         internal static Scene GetActiveScene() { return current; }
 
         public static Scene GetSceneByName(string name)
         {
-            return loaded.Contains(name) ? new Scene { sceneName = name } : default(Scene);
+            return loaded.Find(s => s.sceneName == name);
         }
 
         // The scene is built at the start of the next frame; then the operation completes.
@@ -47,15 +53,15 @@ namespace UnityEngine.SceneManagement
             Host.Enqueue(() =>
             {
                 var main = current;
-                current = new Scene { sceneName = sceneName };
+                var scene = current = new Scene { sceneName = sceneName, handle = loaded.Count };
                 try { build(); }
                 finally { current = main; }
-                if (!loaded.Contains(sceneName)) loaded.Add(sceneName);
+                loaded.Add(scene);
                 op.Complete();
             });
             return op;
         }
 
-        internal static void Reset() { loaded.Clear(); }
+        internal static void Reset() { loaded.RemoveRange(1, loaded.Count - 1); }
     }
 }

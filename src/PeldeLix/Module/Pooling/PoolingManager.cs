@@ -66,9 +66,9 @@ namespace PeldeLix.Module.Pooling
             Type t = typeof(T);
             foreach (var v in prefabs)
             {
-                // Picks the first prefab whose type is T or a base class of T, so the order of
+                // Picks the first prefab whose type is T or a subclass of T, so the order of
                 // prefabs decides which one is used.
-                if (v.GetType().IsAssignableFrom(t))
+                if (t.IsAssignableFrom(v.GetType()))
                 {
                     return Spawn<T>(v as T, position, rotation, parent, string.Empty);
                 }

@@ -33,8 +33,7 @@ namespace PeldeLix.Module.ShopOnline
 		public bool Activated { get; private set; }
 
 	/// <summary>
-	/// Every field is read by key; the quantity is read from "quatity" while ToJSON writes
-	/// "quantity".
+	/// Every field is read by key, the same keys that ToJSON writes.
 	/// </summary>
 	public void Init(JSONObject json)
 		{
@@ -49,7 +48,7 @@ namespace PeldeLix.Module.ShopOnline
 			this.PriceCoins = json["price_coins"].AsInt;
 			this.PriceApp = json["price_app"].AsInt;
 			this.Category = json["category"].AsObject;
-			this.Quantity = json["quatity"].AsInt;
+			this.Quantity = json["quantity"].AsInt;
 			this.Activated = json["activated"].AsBool;
 
 			// Add product_id to assets

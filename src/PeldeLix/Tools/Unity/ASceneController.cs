@@ -11,7 +11,7 @@ namespace PeldeLix.Tools.Unity {
         public static IPromise<bool> LoadSceneAsync (SceneField scene, Vector3 position) {
             var prm = new Promise<bool> ();
             SceneManager.LoadSceneAsync (scene.SceneName, LoadSceneMode.Additive).completed += (operation) => {
-                foreach (GameObject root in SceneManager.GetSceneByName (scene.SceneName).GetRootGameObjects ()) {
+                foreach (GameObject root in SceneManager.GetSceneAt (SceneManager.sceneCount - 1).GetRootGameObjects ()) {
                     root.transform.position += position;
                 }
                 prm.Resolve (true);
