@@ -152,7 +152,7 @@ public class BotManager
 
         var playerPosition = player.obj.transform.position;
 
-        for (int i = 0; i < iv.Length; i++)
+        for (int i = 0; i < res; i++)
         {
             if (iv[i] == null)
                 continue;
@@ -254,7 +254,7 @@ public class BotManager
 
         if (rc.collider != null)
         {
-            string colliderName = rc.collider.gameObject.layer == mask ?
+            string colliderName = rc.collider.gameObject.layer == trailLayer ?
                 rc.collider.gameObject.transform.parent.gameObject.name :
                 rc.collider.gameObject.name;
 

@@ -39,6 +39,10 @@ public class EasyBot : BotManager
             if (Vector3.Distance(player.obj.transform.position, target) <= player.renderer.bounds.size.y * proximityDistance)
             {
                 oldFoodTargets.Add(target);
+                if (oldFoodTargets.Count >= oldFoodTargetsMaxCount)
+                {
+                    oldFoodTargets.RemoveAt(0);
+                }
                 target = Vector3.zero;
                 // Setting currentDelay to delayBeforeRescan makes the next block rescan in this
                 // same call.
@@ -54,6 +58,7 @@ public class EasyBot : BotManager
 
                 if (target != Vector3.zero)
                 {
+                    currentDelay = 0;
                     return (target - player.obj.transform.position).normalized;
                 }
 

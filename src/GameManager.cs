@@ -116,6 +116,7 @@ public class GameManager : MonoBehaviour {
         // Clearing every target also drops the player car, so the camera stops following it before
         // it is removed.
         ProCamera2D.Instance.RemoveAllCameraTargets(0f); // That removes the player
+        currentCameraTarget = null;
         ProCamera2D.Instance.MoveCameraInstantlyToPosition(Vector2.zero);
         if (player != null && player.obj != null) {
             roomManager.removePlayer (player);

@@ -70,6 +70,10 @@ public class MediumBot : BotManager
                 }
 
                 oldFoodTargets.Add(target);
+                if (oldFoodTargets.Count >= oldFoodTargetsMaxCount)
+                {
+                    oldFoodTargets.RemoveAt(0);
+                }
                 target = Vector3.zero;
                 currentDelay = delayBeforeRescan;
             }
@@ -116,6 +120,7 @@ public class MediumBot : BotManager
 
                 if (target != Vector3.zero)
                 {
+                    currentDelay = 0;
                     return (target - player.obj.transform.position).normalized;
                 }
 

@@ -7,8 +7,14 @@ public class PlatformHidder : MonoBehaviour {
 	public bool showOnWebGL;
 
 	public void Awake () {
-		// Only the Android flag is checked; the other platform flags have no effect here.
+		// Each build reads its own platform's flag; any other build reads the Android one.
+#if UNITY_IOS
+		perform(showOnIOS);
+#elif UNITY_WEBGL
+		perform(showOnWebGL);
+#else
 		perform(showOnAndroid);
+#endif
 	}
 
 	void perform (bool b) {

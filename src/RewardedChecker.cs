@@ -20,14 +20,14 @@ public class RewardedChecker : MonoBehaviour
         img = GetComponent<Image>();
 
         setButtonAccordingly(AdsCenter.Instance.IsRewardedReady);
-        // Subscribed on each enable with no matching unsubscribe shown, so repeated enables add
-        // more handlers.
-        NotificationCenter.Default.Subscribe<bool>(AdsCenter.rewardedVideoFetchedNotification, b =>
+        // A re-enable subscribes the same handlers again, which the pool keeps once; they end
+        // with this object.
+        NotificationCenter.Default.SubscribeUntilDestroy<bool>(AdsCenter.rewardedVideoFetchedNotification, gameObject, b =>
         {
             Debug.Log("Rewarded fetched");
             setButtonAccordingly(true);
         });
-        NotificationCenter.Default.Subscribe<bool>(AdsCenter.rewardedVideoStartedNotification, b =>
+        NotificationCenter.Default.SubscribeUntilDestroy<bool>(AdsCenter.rewardedVideoStartedNotification, gameObject, b =>
         {
             Debug.Log("Rewarded played");
             setButtonAccordingly(false);

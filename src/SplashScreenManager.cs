@@ -128,10 +128,8 @@ public class SplashScreenManager : MonoBehaviour {
         }
         for (int i = 1; i < steps.Count; i++) {
             steps[i].startingPercentage = steps[i - 1].totalPercentage;
-            if (i == steps.Count - 1) {
-                steps[i].totalPercentage = 1f;
-            }
         }
+        steps[steps.Count - 1].totalPercentage = 1f;
     }
 
 }

@@ -161,7 +161,7 @@ public class UIManager : MonoBehaviour {
 
             return String.Compare(x.name, y.name, StringComparison.Ordinal);
         });
-        if (players[2] != null) currentThirdPositionScore = players[2].score;
+        if (players.Count > 2 && players[2] != null) currentThirdPositionScore = players[2].score;
         if (players[0] != null) {
             if(players[0].name == GameManager.Instance.player.name && !Achievement.checkAchievementKey(OneTimeAchievementKey.FirstPlace)) {
                 Achievement.markAchivementKey(OneTimeAchievementKey.FirstPlace);

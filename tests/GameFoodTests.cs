@@ -4,7 +4,7 @@ using Xunit;
 
 public class GameFoodTests
 {
-    public GameFoodTests() { Game.Fresh(); }
+    public GameFoodTests() { Game.Fresh(11); }
 
     // Only the player's zone and its neighbours keep their food on.
     static void FoodOnlyAroundTheCar()
@@ -80,6 +80,22 @@ public class GameFoodTests
         dir = bot.botManager.calculate();
         Assert.Contains(Game.Foods(), f => Vector3.Distance(f.transform.position, bot.transform.position) <= 5f
             && Game.Angle(dir, f.transform.position - bot.transform.position) < 1f);
+
+        // A rescan that finds fewer pieces than the last one heads for what it finds, not for the last scan's big food.
+        bot.botManager = BotManager.getBot(BotLevel.Easy, bot);
+        var pieces = Game.Foods().Where(f => f.gameObject.activeInHierarchy).Take(6).ToList();
+        var far = new Vector3(200f, 200f);
+        for (int i = 0; i < 5; i++)
+        {
+            pieces[i].transform.position = far + new Vector3(0f, i + 2f);
+            pieces[i].transform.localScale = Vector3.one * Game.GM.foodSpawner.bigFoodScale;
+        }
+        pieces[5].transform.position = far + new Vector3(2f, 300f);
+        bot.transform.position = far;
+        dir = bot.botManager.calculate();
+        bot.transform.position = far + new Vector3(0f, 300f);
+        for (int i = 0; i < 1000 && Game.Angle(dir, Vector3.right) > 1f; i++) dir = bot.botManager.calculate();
+        Assert.True(Game.Angle(dir, Vector3.right) < 1f);
 
         // A hunter seeing the player ahead rushes at it with a boost; seeing only its trail, it does not.
         var me = Game.Me;

@@ -6,7 +6,7 @@ using Xunit;
 
 public class GameHitTests
 {
-    public GameHitTests() { Game.Fresh(); }
+    public GameHitTests() { Game.Fresh(11); }
 
     [Fact]
     public void ACarDrivingIntoATrailDies_TheOwnerIsCreditedAndNamed_ItsCorpseDropsFood_TheBotIsReplaced()
@@ -63,9 +63,10 @@ public class GameHitTests
         bots[0].transform.rotation = me.transform.rotation * Quaternion.Euler(0f, 0f, -100f);
         bots[0].transform.position += trail.position - me.transform.rotation * Vector3.right * size.x - bots[0].bumper.transform.position;
         var from = me.transform.position;
+        int sparks = Sparks();
         Game.Do("run 0.02");
         Assert.True(me.isBouncing && bots[0].isBouncing);
-        Assert.Equal(1, Sparks());
+        Assert.Equal(sparks + 1, Sparks());
         Assert.NotNull(Game.GM.roomManager.getPlayerFromName(bots[0].name));
         Game.Do("run 0.2");
         Assert.True(Vector3.Dot(me.transform.position - from, me.carDirection) < 0f);
@@ -75,8 +76,9 @@ public class GameHitTests
         Game.Do("run 1.5");
         bots[0].transform.rotation = me.transform.rotation;
         bots[0].transform.position += trail.position - me.transform.rotation * Vector3.up * size.y - bots[0].bumper.transform.position;
+        sparks = Sparks();
         Game.Do("run 0.02");
-        Assert.Equal(2, Sparks());
+        Assert.Equal(sparks + 1, Sparks());
         Assert.False(me.isBouncing || bots[0].isBouncing);
         Assert.NotNull(Game.GM.roomManager.getPlayerFromName(bots[0].name));
     }
@@ -168,5 +170,15 @@ public class GameHitTests
         Assert.False(leader.obj.transform.Find("UI/Crown").gameObject.activeSelf);
         Assert.False(pointer.activeSelf);
         Assert.True(Game.GM.shopManager.shopCars.Single(c => c.name == "Champion").unlocked);
+
+        // A room of two cars: the board lists both.
+        Game.Restart();
+        var room = MainScene.Find("GameManager").GetComponent<RoomManager>();
+        room.minPlayers = 1;
+        room.maxPlayers = 2;
+        Game.ToMenu();
+        Game.Play();
+        Assert.Equal(2, room.players.Count);
+        Refreshed();
     }
 }

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
+using PeldeLix.Module.AdsCenter;
 using PeldeLix.Module.Cache;
+using PeldeLix.Module.Notification;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -152,11 +154,19 @@ public class GameServicesTests
         var icon = accept.transform.Find("VideoIcon").GetComponent<Image>();
         Assert.True(accept.interactable);
         Assert.Equal(1f, icon.color.a);
+        // Shown again and again, the button answers each fetched video once.
+        var panel = accept.transform.parent.gameObject;
+        for (int i = 0; i < 3; i++) { panel.SetActive(false); panel.SetActive(true); }
+        Assert.Equal(1, Count(Game.Out(() => NotificationCenter.Default.SetValueAndForceNotify(AdsCenter.rewardedVideoFetchedNotification, true)), "Rewarded fetched"));
         Game.Do("tap Accept");
         Assert.False(accept.interactable);
         Assert.Equal(0.5f, icon.color.a);
         Game.Do("run 0.3");
         Assert.True(accept.interactable);
+        // Gone, the button answers no fetched video.
+        UnityEngine.Object.Destroy(icon.gameObject);
+        Game.Do("run 0.04");
+        Assert.Equal(0, Count(Game.Out(() => NotificationCenter.Default.SetValueAndForceNotify(AdsCenter.rewardedVideoFetchedNotification, true)), "Rewarded fetched"));
 
         var name = Game.Bots[0].obj.transform.Find("UI/Name");
         name.gameObject.AddComponent<Billboard>();

@@ -58,6 +58,14 @@ public class GameStartTests
         Game.Do("run 2.5");
         Assert.True(Game.GM.uiManager.MenuCanvas.activeSelf);
         Assert.False(Game.GM.uiManager.tutorialCanvas.activeSelf);
+
+        // One step below 100%, as the editor's validation leaves it, still ends the splash.
+        Game.Restart();
+        var splash = MainScene.Find("SplashScreenManager").GetComponent<SplashScreenManager>();
+        splash.steps = new List<SplashScreenManager.LoadingStep> { new SplashScreenManager.LoadingStep(0.2f, 0.5f, 0.5f) };
+        typeof(SplashScreenManager).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(splash, null);
+        Game.Do("run 1");
+        Assert.Equal(GameStatus.Menu, Game.GM.gameStatus);
     }
 
     [Fact]

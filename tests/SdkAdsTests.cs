@@ -118,6 +118,7 @@ public class SdkAdsTests
             Assert.Equal(first["bots"].AsInt, Sdk.Settle(ABTesting.GetGroupWithParameters("difficulty", 2))["bots"].AsInt);
         Assert.Equal(3, Sdk.Settle(ABTesting.GetGroupWithParameters("shop_layout", 2))["columns"].AsInt);
         Assert.Contains("group 2", Sdk.Fails(ABTesting.GetGroupWithParameters("daily_reward", 2)).Message);
+        Assert.Equal("No configuration missing.", Sdk.Fails(ABTesting.GetGroupWithParameters("missing", 2)).Message);
     }
 
     [Fact]
@@ -126,7 +127,6 @@ public class SdkAdsTests
         foreach (var field in new[] { "instance", "m_StoreController", "m_StoreExtensionProvider" })
             Sdk.Clear(typeof(IAPManager), field);
         Assert.Contains("Not initialized", Sdk.Fails(IAPManager.Instance.BuyProductID("noads")).Message);
-        Sdk.Clear(typeof(IAPManager), "instance");
         var vip = new IAPProduct("vip", ProductType.Subscription);
         vip.SetSubscription("apple.vip", "google.vip");
         Sdk.Settle(IAPManager.Init(new List<IAPProduct> { new IAPProduct("noads", ProductType.NonConsumable), vip }));
@@ -142,5 +142,11 @@ public class SdkAdsTests
         Assert.Contains("'google.vip'", Sdk.Fails(IAPManager.Instance.BuyProductID("vip")).Message);
         Assert.Equal("vip", failed.definition.id);
         Sdk.Fails(IAPManager.Instance.RestorePurchases());
+
+        // A paid purchase, the session's first analytics call, reaches the attribution provider.
+        Sdk.Clear(typeof(AnalyticsCenter), "_instance");
+        UnityPurchasing.PayNextPurchase();
+        var printed = Sdk.Out(() => Assert.Equal(PurchaseProcessingResult.Complete, Sdk.Settle(IAPManager.Instance.BuyProductID("noads"))));
+        Assert.Contains("Tenjin.Transaction: noads x1", printed);
     }
 }

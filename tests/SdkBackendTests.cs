@@ -21,6 +21,10 @@ public class SdkBackendTests
         var session = SDK.Instance.Account.Session;
         Assert.True(session.IsOpen && session.IsAnonymous);
         string id = session.Id, device = session.DeviceId;
+        // A later Init answers the canned valid login: a success with empty data.
+        var valid = Sdk.Settle(SDK.Instance.Init());
+        Assert.True(valid.IsSuccess);
+        Assert.Equal(0, valid.Data.Count);
 
         Sdk.Restart();
         Sdk.Clear(typeof(SDK), "instance");
@@ -54,6 +58,11 @@ public class SdkBackendTests
         var refused = Assert.IsType<PeldeLixError>(Sdk.Fails(SDK.Instance.Account.ReloadMyself()));
         Assert.Equal(ERROR_STATUS.FORBIDDEN_ACTION, refused.Status);
         Assert.Equal("Invalid session.", refused.Message);
+
+        // A request that waits for a sign-in that fails rejects with that failure.
+        Sdk.Clear(typeof(SDK), "instance");
+        Sdk.Reach(false);
+        Sdk.Fails(Request.Post("/user/get/me"));
     }
 
     [Fact]

@@ -32,6 +32,8 @@ public class SdkCacheTests
         DataCache.CacheDictionary(new Dictionary<string, PeldeLixRank> { { "k", Rank("4", 40) } }, "dict");
         DataCache.CacheListedDictionary(new Dictionary<string, List<PeldeLixRank>> { { "k", new List<PeldeLixRank> { Rank("5", 50), Rank("6", 60) } } }, "ldict");
         Assert.Equal(7, DataCache.GetInt("i"));
+        Assert.Equal(20, DataCache.GetList<PeldeLixRank>("list")[1].score);
+        Assert.Equal(30, DataCache.GetOne<PeldeLixRank>("one").score);
         Sdk.Restart();
 
         Assert.True(DataCache.GetBool("b"));
@@ -121,7 +123,7 @@ public class SdkCacheTests
     {
         RatingPopUp.Init(2);
         Assert.Equal("Not Yet.", Sdk.Fails(RatingPopUp.ShowRatePopUp("Rate", "Please")).Message);
-        Sdk.Restart();
+        Sdk.Unloaded();
         RatingPopUp.Init(2);
         Sdk.Fails(RatingPopUp.ShowRatePopUp("Rate", "Please"));
         var shown = RatingPopUp.ShowRatePopUp("Rate", "Please");

@@ -26,10 +26,16 @@ static class Sdk
         Restart();
         if (port == 0)
             port = new Uri(Backend.Server.Start(0).Urls.First()).Port;
-        var settings = (SDKSettings)Resources.Load("PeldeLixSDKSettings");
-        settings.Init(Slug, "", "127.0.0.1:" + port);
-        settings.OnEnable();
+        Reach(true);
         Clear(typeof(SDK), "instance");
+    }
+
+    /// <summary>Points the SDK at the backend stand-in, or at a port where nothing answers.</summary>
+    public static void Reach(bool backend)
+    {
+        var settings = (SDKSettings)Resources.Load("PeldeLixSDKSettings");
+        settings.Init(Slug, "", "127.0.0.1:" + (backend ? port : 9));
+        settings.OnEnable();
     }
 
     public static string Url(string path) => "http://127.0.0.1:" + port + path;
@@ -110,9 +116,16 @@ static class Sdk
     /// <summary>Writes queued for the main thread land, then the cache starts over from PlayerPrefs, as after a restart.</summary>
     public static void Restart()
     {
-        Host.Step(0.01f);
-        Clear(typeof(DataCache), "_keysToRemove");
-        DataCache.IsInitiliazed = false;
+        Unloaded();
         DataCache.Initialize();
+    }
+
+    /// <summary>A new process before anything has set up the cache: only PlayerPrefs hold the data.</summary>
+    public static void Unloaded()
+    {
+        Host.Step(0.01f);
+        foreach (var field in new[] { "_keysToRemove", "_lists", "_arrays" })
+            Clear(typeof(DataCache), field);
+        DataCache.IsInitiliazed = false;
     }
 }

@@ -39,6 +39,7 @@ public class SdkPromoTests
         Assert.False(panel.activeSelf || field.activeSelf || banner.GetComponent<Image>().enabled);
 
         Sdk.Until(() => banner.GetComponent<Image>().sprite != null && popup.GetComponent<Image>().sprite != null && !feature.IsLoading);
+        Assert.False(banner.IsLoading || popup.IsLoading);
         Assert.True(banner.GetComponent<Image>().enabled && banner.GetComponent<Button>().enabled);
         Assert.True((((RectTransform)banner.transform).sizeDelta - new Vector2(864, 135)).magnitude < 0.01f);
         Assert.True((((RectTransform)popup.transform).sizeDelta - new Vector2(864, 1296)).magnitude < 0.01f);
@@ -181,11 +182,18 @@ public class SdkPromoTests
         Host.Run(0.3f);
         Assert.Equal("Kodiak", Field(list.GetChild(7), "name").text);
         Assert.Equal("11", Field(list.GetChild(7), "position").text);
+        // A page that fails to load is asked for again by the next scroll.
+        Sdk.Reach(false);
+        ranks.LazyLoading();
+        Sdk.Reach(true);
+        Sdk.Until(() => { ranks.LazyLoading(); return list.childCount > 17; });
+        Host.Run(1f);
+        Assert.Equal("21", Field(list.GetChild(17), "position").text);
+        // The friends tab loads its first page when it is first shown.
         ranks.SwitchTab(1);
         Assert.True(friends.gameObject.activeSelf && !global.gameObject.activeSelf);
         Assert.Equal(Color.green, rankButtons[1].GetComponent<Image>().color);
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f), rankButtons[0].GetComponent<Image>().color);
-        ranks.LazyLoading();
         Sdk.Until(() => friendList.childCount == 2);
         Assert.Equal(new[] { "Comet", "Hawk", "Orbit" }, friendPodiums.Select(p => Field(p, "name").text));
 

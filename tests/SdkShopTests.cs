@@ -24,6 +24,7 @@ public class SdkShopTests
     public void OnlineShopProductsAreFetchedCachedBoughtActivatedAndUsed()
     {
         var all = Sdk.Settle(ShopAPI.GetAllProducts<Product>(false));
+        Assert.Equal(0, Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["boosts"][0].Quantity);
         Assert.Equal(new[] { "cars", "boosts" }, all.Keys);
         Assert.Equal(new[] { "car_red", "car_blue", "car_gold", "car_neon" }, all["cars"].Select(p => p.ProductId));
         var blue = all["cars"][1];
@@ -44,12 +45,14 @@ public class SdkShopTests
         var mine = Sdk.Settle(ShopAPI.GetMine<Product>());
         Assert.Equal("car_blue", mine["cars"].Single().ProductId);
         Assert.Equal(2, mine["boosts"].Single().Quantity);
+        Assert.Equal(2, Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["boosts"][0].Quantity);
         Sdk.Settle(ShopAPI.ActivateProduct(blue));
         Assert.Equal("car_blue", Sdk.Settle(ShopAPI.GetMineCategoryActivated<Product>("cars")).Single().ProductId);
         Assert.True(Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["cars"][1].Activated);
         Assert.Equal(2, Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["boosts"][0].Quantity);
         Sdk.Settle(ShopAPI.UseProduct(boost));
         Assert.Equal(1, Sdk.Settle(ShopAPI.GetMineCategory<Product>("boosts")).Single().Quantity);
+        Assert.Equal(1, Sdk.Settle(ShopAPI.GetAllProducts<Product>(true))["boosts"][0].Quantity);
 
         Assert.Equal("Product already owned.", Refusal(ShopAPI.BuyProduct(blue, TRANSACTION_TYPE.COINS)).Message);
         Assert.Equal("Not enough premium.", Refusal(ShopAPI.BuyProduct(all["cars"][3], TRANSACTION_TYPE.PREMIUM)).Message);
@@ -70,7 +73,17 @@ public class SdkShopTests
         var asset = manager.CategorizedProducts["cars"][0].GetAsset<ShopAsset>();
         Assert.Equal(Sdk.Url("/bundles/car_red"), asset.url);
         Assert.Same(bundles[0], Sdk.Settle(asset.AssetBundle));
+
+        // The next launch, the manager first: it reads the stored version, so the cached bundles stay.
+        Sdk.Unloaded();
+        Sdk.Clear(typeof(ShopManager<Product>), "_instance");
+        manager = ShopManager<Product>.Instance;
+        Sdk.Until(() => manager.isReady);
+        Assert.NotEmpty(Cached());
     }
+
+    static System.Collections.IDictionary Cached() =>
+        (System.Collections.IDictionary)typeof(Caching).GetField("bundles", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
 
     [Fact]
     public void ShopBuilderLinesShowTheirProductAndBuyItOnClick()
@@ -103,5 +116,18 @@ public class SdkShopTests
         Assert.Equal(1, Sdk.Settle(ShopAPI.GetMine<Product>())["boosts"].Single().Quantity);
         button.onClick.Invoke();
         Sdk.Until(() => Sdk.Settle(ShopAPI.GetMine<Product>())["boosts"].Single().Quantity == 2);
+
+        // A click whose purchase fails leaves the line clickable.
+        var car = cars.GetChild(0).GetComponent<Button>();
+        Sdk.Reach(false);
+        car.onClick.Invoke();
+        Sdk.Reach(true);
+        Sdk.Until(() => { car.onClick.Invoke(); return Sdk.Settle(ShopAPI.GetMine<Product>()).ContainsKey("cars"); });
+
+        // A category without a product list gets no lines.
+        manager.CategorizedProducts["cars"] = null;
+        builder.Init(manager);
+        Assert.Equal(4, cars.childCount);
+        Assert.Equal(4, boosts.childCount);
     }
 }

@@ -103,8 +103,9 @@ public class SdkToolsTests
         var d = new Dictionary<string, object> { { "a", 1 } };
         d.Add(new Dictionary<string, object> { { "a", 2 }, { "b", true } });
         Assert.Equal(1, d["a"]);
-        d.Add(new Dictionary<string, object> { { "a", 3 }, { "c", "x" } }, true);
-        Assert.Equal("{\"a\":3,\"b\":True,\"c\":\"x\"}", d.ConvertToJSON());
+        d.Add(new Dictionary<string, object> { { "a", 3 }, { "c", "x \"y\"" } }, true);
+        Assert.Equal("{\"a\":3,\"b\":true,\"c\":\"x \\\"y\\\"\"}", d.ConvertToJSON());
+        Assert.Equal("y", (string)JSONNode.Parse(new Dictionary<string, object> { { "c\\", "y" } }.ConvertToJSON())["c\\"]);
         Assert.Equal("{}", new Dictionary<string, object>().ConvertToJSON());
         Assert.Equal("Directory<System.String, System.Int32> :\nKey : k - Value : 4", new Dictionary<string, int> { { "k", 4 } }.IntoString());
 

@@ -93,9 +93,6 @@ namespace Backend
         public JsonObject Usernames(Call call)
         {
             JsonNode exclude = call.Field("exclude");
-            // A name may also be the text of a JSON array of names, as the SDK's default exclusion is sent.
-            if (exclude is JsonValue && call.Text("exclude").StartsWith("["))
-                exclude = JsonNode.Parse(call.Text("exclude"));
             HashSet<string> excluded = exclude is JsonArray array
                 ? new HashSet<string>(array.Select(name => (string)name))
                 : new HashSet<string> { call.Text("exclude") };

@@ -38,7 +38,8 @@ namespace PeldeLix.API
         }
         /// <summary>
         /// Returns a promise that resolves only when the backend reports success; otherwise it
-        /// rejects with the first error from the response, or with the transport exception.
+        /// rejects with the first error from the response (an unknown error when it lists none), or
+        /// with the transport exception.
         /// </summary>
         public static IPromise<APIResponse> Post (string route, JSONObject parameters = null, bool needSDKInitialized = true)
         {
@@ -60,7 +61,7 @@ namespace PeldeLix.API
                     if (response.IsSuccess)
                         res.Resolve (response);
                     else
-                        res.Reject (response.Errors [0]);
+                        res.Reject (response.Errors.Count > 0 ? response.Errors [0] : new PeldeLixError (ERROR_STATUS.UNKNOWN_ERROR, response.ToString ()));
                 })
                 .Catch (delegate(System.Exception err)
                 {
@@ -69,10 +70,10 @@ namespace PeldeLix.API
                 ;
             };
             // When the SDK instance does not exist yet, Init runs first and the request is sent
-            // only after Init resolves; if Init rejects, the returned promise stays pending.
+            // only after Init resolves; if Init rejects, the returned promise rejects with it.
             if (!SDK.IsInitialized && needSDKInitialized)
             {
-                PeldeLix.API.SDK.Instance.Init ().Then ((LoginResponse _) => action.Invoke ());
+                PeldeLix.API.SDK.Instance.Init ().Then ((LoginResponse _) => action.Invoke ()).Catch (err => res.Reject (err));
             }
             else
             {

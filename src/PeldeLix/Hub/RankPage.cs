@@ -74,7 +74,7 @@ namespace PeldeLix.Hub
 					}).Run();
 
 					
-				}).Catch((err) => { Debug.LogError(err); });
+				}).Catch((err) => { Debug.LogError(err); Loading = false; });
 		}
 
 		protected override void AfterInit()
@@ -105,7 +105,7 @@ namespace PeldeLix.Hub
 			// Throws if the tab list is empty or currentIndex is out of range.
 			tabs[currentIndex].gameObject.SetActive(true);
 
-			if (tabs.Count == 0)
+			if (ranks == null || ranks[currentIndex] == null)
 				LoadNewRanks();
 			else
 				Loader.SetActive(false);

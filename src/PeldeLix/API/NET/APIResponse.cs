@@ -24,6 +24,9 @@ namespace PeldeLix.API.NET {
         public APIResponse()
         {
             JSON = new JSONObject ();
+            JSON.Add ("status", (int)PELDELIX_STATUS.SUCCESS);
+            JSON.Add ("data", new JSONObject ());
+            JSON.Add ("errors", new JSONArray ());
             Status = PELDELIX_STATUS.SUCCESS;
             Data = new JSONObject ();
             Errors = new System.Collections.Generic.List<PeldeLixError> ();
@@ -49,7 +52,7 @@ namespace PeldeLix.API.NET {
         #region OVERRIDES
         public override string ToString ()
         {
-            string msg = "Status : " + Status.ToString () + "\nData : " + Data.ToString () + "\n";
+            string msg = "Status : " + Status.ToString () + "\nData : " + (Data == null ? "null" : Data.ToString ()) + "\n";
             msg += "Errors : ";
             foreach (PeldeLixError error in Errors)
             {

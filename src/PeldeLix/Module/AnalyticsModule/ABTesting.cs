@@ -115,7 +115,7 @@ namespace PeldeLix.Module.AnalyticsModule
 		
 		/// <summary>
 		/// Resolves with the remote "config_N" object for the player's group, and rejects when the
-		/// configuration has no entry for that group.
+		/// configuration has no entry for that group or cannot be read.
 		/// </summary>
 		public static RSG.IPromise<JSONObject> GetGroupWithParameters(string key, int number)
 		{
@@ -167,7 +167,7 @@ namespace PeldeLix.Module.AnalyticsModule
 				{
 					promise.Reject(new Exception ("No configuration founded for group " +group));
 				}
-			});
+			}).Catch(err => promise.Reject(err));
 
 			return promise;
 		}

@@ -103,12 +103,12 @@ namespace PeldeLix.Module.AnalyticsModule
         }
 
         /// <summary>
-        /// Reads _instance directly, so this needs an event to have been sent first; otherwise
-        /// _instance is still null.
+        /// Creates the instance when no event has done it yet.
         /// </summary>
         public static void SendTransaction(string productId, string currencyCode, int quantity, double unitPrice, string transactionId = null, string receipt = null, string signature = null)
         {
-            _instance.tenjinProvider.TenjinInstance.Transaction(productId, currencyCode, quantity, unitPrice,null,receipt,signature);
+            if (_instance == null) Init();
+            _instance.tenjinProvider.TenjinInstance.Transaction(productId, currencyCode, quantity, unitPrice,transactionId,receipt,signature);
             Dictionary<string, object> p = new Dictionary<string, object>
             {
                 {"ID", productId},

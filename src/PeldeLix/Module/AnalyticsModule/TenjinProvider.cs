@@ -18,10 +18,9 @@ namespace PeldeLix.Module.AnalyticsModule
         public BaseTenjin TenjinInstance;
 
         /// <summary>
-        /// Connects once the component starts, so TenjinInstance stays null until the first frame
-        /// after creation.
+        /// Connects as soon as the component is added, so a transaction can be sent at once.
         /// </summary>
-        void Start()
+        void Awake()
         {
             TenjinInstance = Tenjin.getInstance(API_KEY);
             TenjinInstance.Connect();

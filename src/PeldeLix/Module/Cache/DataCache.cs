@@ -249,9 +249,10 @@ namespace PeldeLix.Module.Cache
 			
 			if (_lists.ContainsKey(key))
 			{
-				// The cast gives null when the stored list's element type differs, and the code
-				// then falls back to the serialized array.
+				// A list cached as another element type is converted when all its objects are T;
+				// otherwise the code falls back to the serialized array.
 				list = _lists[key] as List<T>;
+				if (list == null && _lists[key].TrueForAll(o => o is T)) list = _lists[key].ConvertAll(o => (T)o);
 			}
 			
 			if (list != null)

@@ -23,11 +23,14 @@ namespace PeldeLix.Module.CrossPromotion
                     // one load per component.
                     Button.onClick.AddListener(this.OnClickAds);
                     this.ResizeElement(this.GetComponent<RectTransform>());
+                    this.IsLoading = false;
                 })
                 .CatchInMainThread(err => {
-                    // On a failed download the banner stays hidden and disabled, and IsLoading
-                    // stays true.
+                    // On a failed download the banner stays hidden and disabled, and takes the
+                    // failure path.
                     Debug.LogError(err);
+                    FailedPromotion();
+                    IsLoading = false;
                 });
         }
     }

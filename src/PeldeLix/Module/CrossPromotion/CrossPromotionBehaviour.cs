@@ -61,8 +61,8 @@ namespace PeldeLix.Module.CrossPromotion
                 .CatchInMainThread(err =>
                 {
                     Debug.LogError(err);
-                    // Only the failure path clears IsLoading here; on success the subclass must
-                    // clear it.
+                    // Only the failure path clears IsLoading here; on success the subclass clears
+                    // it.
                     FailedPromotion();
                     IsLoading = false;
                 });

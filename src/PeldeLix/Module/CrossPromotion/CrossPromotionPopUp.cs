@@ -29,13 +29,14 @@ namespace PeldeLix.Module.CrossPromotion
                     Panel.SetActive(true);
                     CrossButton.SetActive(true);
                     Image.sprite = sprite;
-                    // The pop-up, like the banner, never clears IsLoading after a successful
-                    // display.
                     Button.onClick.AddListener(this.OnClickAds);
                     this.ResizeElement(this.GetComponent<RectTransform>());
+                    this.IsLoading = false;
                 })
                 .CatchInMainThread(err => {
                     Debug.LogError(err);
+                    FailedPromotion();
+                    IsLoading = false;
                 });
         }
     }

@@ -22,8 +22,7 @@ namespace PeldeLix.Module.CrossPromotion
 
         protected override void DisplayAds(CrossPromotionModel promotion)
         {
-            // There is no Catch here, so a failed sprite download leaves the area hidden without
-            // any log.
+            // A failed sprite download leaves the area hidden and ends the loading.
             promotion.Media.GetSprite()
                 .ThenInMainThread(sprite =>
                 {
@@ -34,9 +33,13 @@ namespace PeldeLix.Module.CrossPromotion
                     this.Image.preserveAspect = true;
                     ((Behaviour)Image).enabled = true;
                     ((Behaviour)Button).enabled = true;
-                    // Only this component marks loading as finished once the display succeeds.
                     this.IsLoading = false;
                     this.Button.onClick.AddListener(this.OnClickAds);
+                })
+                .CatchInMainThread(err => {
+                    Debug.LogError(err);
+                    this.FailedPromotion();
+                    this.IsLoading = false;
                 });
         }
     }

@@ -37,8 +37,8 @@ namespace PeldeLix.Module.IAPModule
 
         public static IPromise<ConfigurationBuilder> Init(List<IAPProduct> iapProducts)
         {
-            if (instance != null) return Promise<ConfigurationBuilder>.Resolved(instance.builder);
-            instance = new IAPManager();
+            if (instance != null && instance.initPrm != null) return Promise<ConfigurationBuilder>.Resolved(instance.builder);
+            if (instance == null) instance = new IAPManager();
             instance.initPrm = new Promise<ConfigurationBuilder>();
             instance.InitializePurchasing(iapProducts);
             return instance.initPrm;
@@ -152,7 +152,7 @@ namespace PeldeLix.Module.IAPModule
             AnalyticsCenter.SendTransaction(product.definition.id, product.metadata.isoCurrencyCode, 1, (double)product.metadata.localizedPrice, product.transactionID, product.receipt, null);
 
             NotificationCenter.Default.SetValueAndForceNotify(ProductPurchasedNotification, e.purchasedProduct);
-            if (completePrm != null) completePrm.Resolve(PurchaseProcessingResult.Complete);
+            if (completePrm != null && completePrm.CurState == PromiseState.Pending) completePrm.Resolve(PurchaseProcessingResult.Complete);
 
 
             return PurchaseProcessingResult.Complete;
@@ -162,7 +162,7 @@ namespace PeldeLix.Module.IAPModule
         void IStoreListener.OnPurchaseFailed(Product i, PurchaseFailureReason p)
         {
             NotificationCenter.Default.SetValueAndForceNotify(ProductPurchaseFailNotification, i);
-            if (completePrm != null)
+            if (completePrm != null && completePrm.CurState == PromiseState.Pending)
                 completePrm.Reject(new Exception(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}",
                     i.definition.storeSpecificId, p)));
         }

@@ -11,7 +11,7 @@ namespace PeldeLix.Module.IOTools
         public static IPromise<List<string>> GetRandomUsernames ( string exclude = null, string prefixExclude = null, int limit = 20 )
         {
             JSONObject data = new JSONObject();
-            string excludeValue = exclude;
+            JSONNode excludeValue = exclude;
             // When no exclude is given, the request excludes "Bot" by default.
             if (exclude == null)
             {

@@ -38,13 +38,13 @@ namespace PeldeLix.Module.Notification
         public void Subscribe<T>(string key, Action<T> action)
         {
             ReactiveProperty<T> tmp = GetNotification<T>(key);
-            tmp.Subscribe(v => { action(v); });
+            tmp.Subscribe(action);
         }
 
         public void SubscribeUntilDestroy<T>(string key, GameObject target, Action<T> action)
         {
             ReactiveProperty<T> tmp = GetNotification<T>(key);
-            var subs = tmp.Subscribe(v => { action(v); });
+            var subs = tmp.Subscribe(action);
             subs.TakeUntilDestroy(target);
         }
 

@@ -121,6 +121,7 @@ namespace PeldeLix.Module.Pooling
                     objInQueue.transform.rotation = rotation;
                     objInQueue.transform.SetParent(parent);
                     objInQueue.AfterSpawn();
+                    objInQueue.IsSpawned = true;
                     return objInQueue;
                 }
             }

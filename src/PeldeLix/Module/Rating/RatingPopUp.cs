@@ -22,8 +22,8 @@ namespace PeldeLix.Module.Rating
         public static void Init(int numberOfCalls)
         {
             numberToCall = numberOfCalls;
-            InitWithCache();
             DataCache.Initialize();
+            InitWithCache();
         }
 
         public static IPromise<MESSAGE_STATE> ShowRatePopUp(string title, string message)

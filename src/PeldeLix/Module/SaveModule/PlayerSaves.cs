@@ -71,7 +71,7 @@ namespace PeldeLix.Module.SaveModule
                     if (!entry.Key.Equals(SHOPMODULE_KEY))
                     {
                         Instance.modules.Remove(entry.Key);
-                        Instance.modules.Add(SHOPMODULE_KEY, entry.Value);
+                        Instance.modules[SHOPMODULE_KEY] = entry.Value;
                     }
                     // The loop stops right after the dictionary is changed, because continuing to
                     // enumerate a modified Dictionary throws.
@@ -205,7 +205,7 @@ namespace PeldeLix.Module.SaveModule
 
         /// <summary>
         /// Only keys present both in the data and in modules are loaded, and each such module
-        /// receives the whole object, not just its own entry.
+        /// receives its own entry.
         /// </summary>
         void Init(JSONObject json)
         {
@@ -215,7 +215,7 @@ namespace PeldeLix.Module.SaveModule
                 {
                     // Reset runs before Init so the module starts from its reset state.
                     modules[key].Reset();
-                    modules[key].Init(json);
+                    modules[key].Init(json[key].AsObject);
                 }
             }
 

@@ -29,7 +29,8 @@ namespace PeldeLix.Module.ShopOnline
 		public static IPromise<Dictionary<string, List<T>>> GetAllProducts<T>(bool withOwnership) where T : Product
 		{
 			// Ownership and plain lists are cached under separate keys, so each variant has its
-			// own three-hour cache and its own network call.
+			// own three-hour cache and its own network call. Buying, activating or using a
+			// product drops the ownership list's cache.
 			string cacheKey = withOwnership ? Key_AllProductsOwnership : Key_AllProducts;
 			var dictionary = DataCache.GetListedDictionary<T>(cacheKey);
 
@@ -257,7 +258,7 @@ namespace PeldeLix.Module.ShopOnline
 				{ "currency", type == TRANSACTION_TYPE.COINS ? "coins" : "premium"}
 			};
 
-			return Request.Post("/shop/product/buy", param);
+			return Request.Post("/shop/product/buy", param).Then(response => { DataCache.RemoveOne(Key_AllProductsOwnership); return response; });
 		}
 
 		/// <summary>
@@ -275,7 +276,7 @@ namespace PeldeLix.Module.ShopOnline
 				{ "category_id", product.CategoryId },
 				{ "product_id", product.ProductId }
 			};
-			return Request.Post("/shop/product/activate", param);
+			return Request.Post("/shop/product/activate", param).Then(response => { DataCache.RemoveOne(Key_AllProductsOwnership); return response; });
 		}
 
 		/// <summary>
@@ -291,7 +292,7 @@ namespace PeldeLix.Module.ShopOnline
 				{ "category_id", product.CategoryId },
 				{ "product_id", product.ProductId }
 			};
-			return Request.Post("/shop/product/use", param);
+			return Request.Post("/shop/product/use", param).Then(response => { DataCache.RemoveOne(Key_AllProductsOwnership); return response; });
 		}
 	}
 

@@ -49,7 +49,11 @@ namespace PeldeLix.Module.ShopOnline
       return new JSONObject
             {
                 {
+#if UNITY_IOS
+                  id + "_ios",
+#else
                   id + "_android",
+#endif
                   new JSONObject
                   {
                     { "assetbundle", url }

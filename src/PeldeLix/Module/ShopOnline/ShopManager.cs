@@ -70,6 +70,9 @@ namespace PeldeLix.Module.ShopOnline
 			// when just one of them is ready.
 			while (!Caching.ready && !DataCache.IsInitiliazed)
 				yield return new WaitForSeconds(.01f);
+			// The data cache is set up here when nothing has done it yet, so the stored version
+			// is read.
+			DataCache.Initialize();
 
 			var actualVersion = Application.version;
 			var oldVersion = DataCache.GetString("AssetVersion");

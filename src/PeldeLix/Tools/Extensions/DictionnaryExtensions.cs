@@ -1,6 +1,7 @@
 namespace PeldeLix.Tools.Extensions {
         using System.Collections.Generic;
         using System.Linq;
+        using PeldeLix.Libs.JSON;
 
         public static class DictionnaryExtensions {
 
@@ -51,10 +52,9 @@ namespace PeldeLix.Tools.Extensions {
                 sb.Append ("{");
                 foreach (var pair in d) {
 
-                    // Only string values get quotes. Any other value goes through
-                    // StringBuilder.Append(object), which writes its ToString text, so true
-                    // becomes True.
-                    sb.Append ("\"" + pair.Key + "\"").Append (":").Append (pair.Value is string? "\"" + pair.Value + "\"" : pair.Value).Append (',');
+                    // Keys and string values are written as escaped JSON strings, booleans as true or
+                    // false, and any other value as its invariant-culture text.
+                    sb.Append (JSONNode.Quote (pair.Key)).Append (":").Append (pair.Value is string ? JSONNode.Quote ((string)pair.Value) : pair.Value is bool ? ((bool)pair.Value ? "true" : "false") : System.Convert.ToString (pair.Value, System.Globalization.CultureInfo.InvariantCulture)).Append (',');
                 }
                 var result = sb.ToString ();
                 // Drops the comma left after the last pair. An empty dictionary gives "{}".

@@ -146,6 +146,7 @@ namespace PeldeLix.Tools.NET
                 // 256x128 image gives a 256x128 rect.
                 promise.Resolve(Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero));
             }
+            www.Dispose();
         }
 
         static NameValueCollection ConvertJSON(JSONObject parameter)

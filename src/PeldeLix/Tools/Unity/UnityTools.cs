@@ -24,11 +24,13 @@ namespace PeldeLix.Tools.Unity {
 
                 yield return www.SendWebRequest ();
 
-                if (www.isNetworkError) {
+                if (www.isNetworkError || www.isHttpError) {
+                    www.Dispose ();
                     promise.Reject (new System.Exception ("Cannot find Translation.json in StreamingAssets folder."));
                     yield break;
                 } else {
                     content = www.downloadHandler.text;
+                    www.Dispose ();
                 }
             } else {
                 // Plain file path. A missing file rejects the promise instead of throwing.

@@ -50,6 +50,8 @@ namespace PeldeLix.Tools.Shop.Unity
 
         protected virtual void FillContent(List<Product> products, Transform content)
         {
+            // A category without a product list gets no lines.
+            if (products == null) return;
             foreach (var item in products)
             {
                 // Each entry is parented under its category content; the prefab root must carry a

@@ -20,11 +20,12 @@ namespace PeldeLix.Tools.Shop.Unity
 
         private void OnClick()
         {
-            // Clicks stay blocked until CallbackOnClick resolves; if it rejects, the flag stays
-            // set.
+            // Clicks stay blocked until CallbackOnClick resolves or rejects.
             if (alreadyClicked) return;
             alreadyClicked = true;
             CallbackOnClick().Then(res => {
+                alreadyClicked = false;
+            }).Catch(err => {
                 alreadyClicked = false;
             });
         }
