@@ -89,7 +89,7 @@ public class Achievement : ScriptableObject
     public static bool checkAchievementKey(OneTimeAchievementKey key) {
         if(achievementsDone.ContainsKey(key)) return achievementsDone[key];
 
-        return achievementsDone[key] = DataCache.GetInt(keyPrefix + key, 0) != 0;;
+        return achievementsDone[key] = DataCache.GetInt(keyPrefix + key, 0) != 0;
     }
 
     public static void markAchivementKey(OneTimeAchievementKey key)

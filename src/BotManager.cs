@@ -25,7 +25,7 @@ public class BotManager
     protected float boundsLimitPercentage = 0.9f;
 
     protected float bigFoodScale;
-    protected Collider2D[] iv;
+    protected Collider2D[] foodColliders;
     protected bool goingOnFakeFood;
     protected bool fakeFoodIsBig;
 
@@ -38,7 +38,7 @@ public class BotManager
 
         rayCastAngleStep = GameManager.Instance.botVars.rayCastStepAngle;
 
-        iv = new Collider2D[5];
+        foodColliders = new Collider2D[5];
         oldFoodTargets = new List<Vector3>();
     }
 
@@ -126,11 +126,11 @@ public class BotManager
     /// </summary>
     protected Vector3 GetNewFoodTarget(float radiusDetection)
     {
-        // At most iv.Length (5) colliders are collected per scan.
+        // At most foodColliders.Length (5) colliders are collected per scan.
         int res = Physics2D.OverlapCircleNonAlloc(
             player.obj.transform.position,
             radiusDetection,
-            iv,
+            foodColliders,
             1 << LayerMask.NameToLayer("Food"));
         if (res == 0)
         {
@@ -154,17 +154,17 @@ public class BotManager
 
         for (int i = 0; i < res; i++)
         {
-            if (iv[i] == null)
+            if (foodColliders[i] == null)
                 continue;
 
-            var pos = iv[i].transform.position;
+            var pos = foodColliders[i].transform.position;
             // se for alvo que nao queremos novamente, passamos para o proximo
             if (oldFoodTargets.Contains(pos))
                 continue;
 
 
             // Big food is told apart by exact localScale.x equality with bigFoodScale.
-            bool isBiggerFood = iv[i].gameObject.transform.localScale.x == bigFoodScale;
+            bool isBiggerFood = foodColliders[i].gameObject.transform.localScale.x == bigFoodScale;
             if (isBiggerFood)
             {
                 if (!isBigSelected)

@@ -683,17 +683,17 @@ public class Player
 
     private void spawnFoodOnCorpse()
     {
-        var porridgeScore = GameManager.Instance.foodSpawner.bigFoodScore;
+        var bigFoodScore = GameManager.Instance.foodSpawner.bigFoodScore;
         // Dropped points are clamped between min and max big-food counts, e.g. big food 10, range
         // 2..5, score 37 gives 3+1 = 4 pieces.
-        var minPoints = porridgeScore * minFoodSpawnOnDeath;
-        var maxPoints = porridgeScore * maxFoodSpawnOnDeath;
+        var minPoints = bigFoodScore * minFoodSpawnOnDeath;
+        var maxPoints = bigFoodScore * maxFoodSpawnOnDeath;
 
         var pointsOnCorpse = Mathf.Clamp(score, minPoints, maxPoints);
 
         // add 1 so we replace the object vanished
-        var nbPorridge = (pointsOnCorpse / porridgeScore) + 1;
-        for (var i = 0; i < nbPorridge; i++)
+        var nbBigFood = (pointsOnCorpse / bigFoodScore) + 1;
+        for (var i = 0; i < nbBigFood; i++)
             GameManager.Instance.foodSpawner.SpawnFood(transform.position, 1);
     }
 

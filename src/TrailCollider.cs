@@ -40,18 +40,17 @@ public class TrailCollider : MonoBehaviour
 
         // give the attacker the kill reward if he exists
         Player loser;
-        // Despite the name, victim is the trail's owner, who earns the kill; loser is the car that
-        // drove into it.
-        var victim = GameManager.Instance.roomManager.getPlayerFromName(transform.parent.gameObject.name);
+        // The killer is the trail's owner, who earns the kill; loser is the car that drove into it.
+        var killer = GameManager.Instance.roomManager.getPlayerFromName(transform.parent.gameObject.name);
         loser = player;
         
-        if (victim != null && !victim.isBot)
+        if (killer != null && !killer.isBot)
         {
-            victim.stats.killed++;
+            killer.stats.killed++;
             KillNotifier.Instance.ShowKill(loser.name);
             iOSHapticFeedback.Instance.Trigger(iOSHapticFeedback.iOSFeedbackType.ImpactHeavy);
         }
-        else if (victim != null && victim.isBot) victim.botManager.resetEnemyTarget();
+        else if (killer != null && killer.isBot) killer.botManager.resetEnemyTarget();
 
         GameManager.Instance.roomManager.removePlayer(loser);
     }

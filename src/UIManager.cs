@@ -220,9 +220,9 @@ public class UIManager : MonoBehaviour {
     /// Fractions are dropped, not rounded.
     /// </summary>
     public static string timeFormat(float t) {
-        int seconde = ((int)t) / 60;
-        int minute = ((int)t) % 60;
-        return seconde.ToString("00") + ":" + minute.ToString("00");
+        int minute = ((int)t) / 60;
+        int seconde = ((int)t) % 60;
+        return minute.ToString("00") + ":" + seconde.ToString("00");
     }
 
     /// <summary>

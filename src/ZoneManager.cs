@@ -27,7 +27,7 @@ public class ZoneManager : MonoBehaviour
     // The grid spans 2.1 times mapBounds, a bit wider than the map, so positions near the walls
     // still map to a valid zone.
     mapSize = GameManager.Instance.mapBounds * 2.1f;
-    zoneSize = (float)(mapSize / nbOfZonesPerLine);
+    zoneSize = mapSize / nbOfZonesPerLine;
 
     // E.g. 1000 food over 36 zones gives 27 + 1 = 28 per zone.
     averageFoodPerZone = (int)((float)GameManager.Instance.foodSpawner.nbOfFood / (nbOfZonesPerLine * nbOfZonesPerLine)) + 1;
