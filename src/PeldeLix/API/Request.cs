@@ -22,7 +22,7 @@ namespace PeldeLix.API
             get
             {
                 JSONObject res = new JSONObject();
-                res.Add ("status", 1);
+                res.Add ("status", (int)PELDELIX_STATUS.SUCCESS);
                 res.Add ("data", new JSONObject ());
                 res.Add ("errors", new JSONArray ());
 
@@ -115,7 +115,7 @@ namespace PeldeLix.API
                     parameters.Add ("token", session.Token);
                 }
             }
-            return parameters.AsObject;
+            return parameters;
         }
         #endregion
     }

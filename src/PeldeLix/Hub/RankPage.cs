@@ -50,7 +50,7 @@ namespace PeldeLix.Hub
 				// Continues from the cursor of the last page received for this tab.
 				lastPageIndex = ranks[idx] == null ? null : ranks[idx].LastPageIndex;
 			}
-			var promise = idx == 0 ? Ranks.GetGlobalRanks(pageColor: lastPageIndex) : Ranks.GetFriendsRanks(pageColor: lastPageIndex);
+			var promise = idx == 0 ? Ranks.GetGlobalRanks(pageIndex: lastPageIndex) : Ranks.GetFriendsRanks(pageIndex: lastPageIndex);
 
 			Loading = true;
 			promise.ThenInMainThread((res) =>

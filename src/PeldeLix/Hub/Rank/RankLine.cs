@@ -65,9 +65,8 @@ namespace PeldeLix.Hub.Rank
 		{
 			// Highlights the line belonging to the signed-in session's user.
 			bool me = rank.userId == SDK.Instance.Account.Session.Id;
-			int defaultPosition = rank.position;
 			Fields.Position.text = rank.position.ToString();
-			Fields.Position.color = colors.GetColor(defaultPosition, me);
+			Fields.Position.color = colors.GetColor(rank.position, me);
 
 			Fields.UserName.text = rank.userName;
 			Fields.UserName.color = me ?colors.MySelf : colors.Grey;

@@ -16,8 +16,8 @@ namespace PeldeLix.Module.CrossPromotion
             promotion.Media.GetSprite()
                 .ThenInMainThread(sprite =>
                 {
-                    ((Behaviour)Image).enabled = true;
-                    ((Behaviour)Button).enabled = true;
+                    Image.enabled = true;
+                    Button.enabled = true;
                     Image.sprite = sprite;
                     // AddListener adds to the list every time; the guard in OnEnable keeps this to
                     // one load per component.

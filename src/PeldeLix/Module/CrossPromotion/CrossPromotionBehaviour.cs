@@ -43,8 +43,8 @@ namespace PeldeLix.Module.CrossPromotion
             }
             alreadyEnabled = true;
 
-            ((Behaviour)Image).enabled = false;
-            ((Behaviour)Button).enabled = false;
+            Image.enabled = false;
+            Button.enabled = false;
 
             BeforeLoading();
 

@@ -24,8 +24,8 @@ namespace PeldeLix.Module.CrossPromotion
             promotion.Media.GetSprite()
                 .ThenInMainThread(sprite =>
                 {
-                    ((Behaviour)Image).enabled = true;
-                    ((Behaviour)Button).enabled = true;
+                    Image.enabled = true;
+                    Button.enabled = true;
                     Panel.SetActive(true);
                     CrossButton.SetActive(true);
                     Image.sprite = sprite;

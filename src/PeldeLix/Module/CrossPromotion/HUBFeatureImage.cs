@@ -31,8 +31,8 @@ namespace PeldeLix.Module.CrossPromotion
                     // Keeps the image's aspect within its own rect, in place of the ResizeElement
                     // call the other components make.
                     this.Image.preserveAspect = true;
-                    ((Behaviour)Image).enabled = true;
-                    ((Behaviour)Button).enabled = true;
+                    Image.enabled = true;
+                    Button.enabled = true;
                     this.IsLoading = false;
                     this.Button.onClick.AddListener(this.OnClickAds);
                 })

@@ -36,7 +36,7 @@ namespace PeldeLix.Module.Invoke
     {
         public bool IsRunning { get; private set; }
         
-        private List<Func<IEnumerator>> l;
+        private List<Func<IEnumerator>> actions;
         private bool stopNow;
         private bool stop;
 
@@ -44,13 +44,13 @@ namespace PeldeLix.Module.Invoke
 
         private Sequence(Func<IEnumerator> func = null, float initialDelay = 0f, float repeateRate = -1f, int numberOfRepeat = 1)
         {
-            l = new List<Func<IEnumerator>>();
+            actions = new List<Func<IEnumerator>>();
             stop = false;
             stopNow = false;
             
             if (func != null)
             {
-                l.Add(func);
+                actions.Add(func);
                 MainThreadExecutor.StartSequence(this, numberOfRepeat, initialDelay, repeateRate);
             }
         }
@@ -71,7 +71,7 @@ namespace PeldeLix.Module.Invoke
         /// <param name="function">Function.</param>
         public Sequence AddMethod(Action function)
         {
-            l.Add(() =>
+            actions.Add(() =>
             {
                 function();
                 return null;
@@ -86,7 +86,7 @@ namespace PeldeLix.Module.Invoke
         /// <param name="seq">The second sequence</param>
         public Sequence AddSequence(Sequence seq)
         {
-            l.AddRange(seq.l);
+            actions.AddRange(seq.actions);
             return this;
         }
 
@@ -97,7 +97,7 @@ namespace PeldeLix.Module.Invoke
         /// <param name="enumerator">Coroutine.</param>
         public Sequence AddMethod(IEnumerator enumerator)
         {
-            l.Add(() => { return enumerator; });
+            actions.Add(() => { return enumerator; });
             return this;
         }
 
@@ -108,7 +108,7 @@ namespace PeldeLix.Module.Invoke
         /// <param name="time">Time in second.</param>   
         public Sequence AddDelay(float time)
         {
-            l.Add(() => { return Delay(time); });
+            actions.Add(() => { return Delay(time); });
             return this;
         }
 
@@ -123,7 +123,7 @@ namespace PeldeLix.Module.Invoke
         /// </summary>
         public void Clear()
         {
-            l.Clear();
+            actions.Clear();
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace PeldeLix.Module.Invoke
             if (initialDelay > 0f) yield return new WaitForSeconds(initialDelay);
             do
             {
-                foreach (var f in l)
+                foreach (var f in actions)
                 {
                     if(stopNow) break;
                     yield return f();

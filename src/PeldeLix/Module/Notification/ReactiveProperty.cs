@@ -16,7 +16,7 @@ namespace PeldeLix.Module.Notification
 
         private bool TargetSet = false;
 
-        internal bool Sucrible()
+        internal bool IsAlive()
         {
             if (TargetSet)
             {
@@ -81,7 +81,7 @@ namespace PeldeLix.Module.Notification
             if (actions == null || actions.Count == 0) return;
             for (int i = actions.Count - 1; i >= 0; i--)
             {
-                if (!actions[i].Sucrible())
+                if (!actions[i].IsAlive())
                 {
                     actions.Remove(actions[i]);
                 }

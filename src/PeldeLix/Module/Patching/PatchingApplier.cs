@@ -55,13 +55,13 @@ namespace PeldeLix.Module.Patching
             }
         }
 
-        private static IEnumerable<string> GetNeededversionsPatch(string[] registeredVersions, string actualVersion)
+        private static IEnumerable<string> GetNeededversionsPatch(string[] registeredVersions, string savedVersion)
         {
             var v = registeredVersions.ToList();
             v.Sort(CompareVersionString);
             foreach(var r in v)
             {
-                if (CompareVersionString(r, actualVersion) > 0)
+                if (CompareVersionString(r, savedVersion) > 0)
                     yield return r;
             }
         }

@@ -99,7 +99,7 @@ namespace PeldeLix.Module.Pooling
             // For type Coin with key "red" the pool key is "Coinred". Despawn builds the same
             // string from TypeKey, so the two must stay in step.
             string qKey = Object.GetType() + key;
-            if (_queues.TryGetValue(qKey.ToString(), out queue) && queue.Count > 0)
+            if (_queues.TryGetValue(qKey, out queue) && queue.Count > 0)
             {
                 T objInQueue = null;
                 lock (queue)

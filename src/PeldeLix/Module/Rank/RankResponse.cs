@@ -17,7 +17,7 @@ namespace PeldeLix.Module.Rank
 		/// LastPageIndex is the page index of the page's last line, or the cursor asked with when
 		/// the page is empty.
 		/// </summary>
-		public RankResponse(JSONObject json, string pageColor)
+		public RankResponse(JSONObject json, string pageIndex)
 		{
 			RankList = new List<PeldeLixRank>();
 			foreach (JSONNode node in json["ranks"].AsArray)
@@ -26,7 +26,7 @@ namespace PeldeLix.Module.Rank
 			}
 			JSONObject me = json["my_rank"].AsObject;
 			MyRank = me == null ? null : new PeldeLixRank(me);
-			LastPageIndex = RankList.Count == 0 ? pageColor : RankList[RankList.Count - 1].pageIndex;
+			LastPageIndex = RankList.Count == 0 ? pageIndex : RankList[RankList.Count - 1].pageIndex;
 		}
 	}
 }

@@ -10,25 +10,25 @@ namespace PeldeLix.Module.Rank
 	/// </summary>
 	public static class Ranks
 	{
-		public static IPromise<RankResponse> GetGlobalRanks(string pageColor = null)
+		public static IPromise<RankResponse> GetGlobalRanks(string pageIndex = null)
 		{
-			return GetRanks("/rank/get/global", pageColor);
+			return GetRanks("/rank/get/global", pageIndex);
 		}
 
 		/// <summary>
 		/// The same page for the player and their friends only.
 		/// </summary>
-		public static IPromise<RankResponse> GetFriendsRanks(string pageColor = null)
+		public static IPromise<RankResponse> GetFriendsRanks(string pageIndex = null)
 		{
-			return GetRanks("/rank/get/friends", pageColor);
+			return GetRanks("/rank/get/friends", pageIndex);
 		}
 
-		private static IPromise<RankResponse> GetRanks(string route, string pageColor)
+		private static IPromise<RankResponse> GetRanks(string route, string pageIndex)
 		{
 			JSONObject param = new JSONObject();
-			if (pageColor != null)
-				param.Add("page_index", pageColor);
-			return Request.Post(route, param).Then(response => new RankResponse(response.Data, pageColor));
+			if (pageIndex != null)
+				param.Add("page_index", pageIndex);
+			return Request.Post(route, param).Then(response => new RankResponse(response.Data, pageIndex));
 		}
 	}
 }

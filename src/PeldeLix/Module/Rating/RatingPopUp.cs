@@ -43,9 +43,9 @@ namespace PeldeLix.Module.Rating
             // user answers.
             alreadyDisplayed = true;
             Save();
-            NativeRateUS natEsti = new NativeRateUS(title, message);
-            natEsti.SetAppLink("https://play.google.com/store/apps/details?id=" + Application.identifier);
-            return natEsti.InitRateUS();
+            NativeRateUS nativeRate = new NativeRateUS(title, message);
+            nativeRate.SetAppLink("https://play.google.com/store/apps/details?id=" + Application.identifier);
+            return nativeRate.InitRateUS();
         }
 
         private static void InitWithCache()
